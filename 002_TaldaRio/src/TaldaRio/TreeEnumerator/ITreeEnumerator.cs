@@ -30,7 +30,27 @@ namespace TaldaRio.TreeEnumerator
         public bool IsSelectable = true;
         public bool IsLicensed = true;
         public string HoverText = "";
+        public String Id { get { return TreeNodeId; } }
+        public String DisplayName { get { return Description; } }
     };
+
+    /// <summary>
+    /// Lazy browsing of a tree: nodes are fetched by Id, and a selection is saved as one string.
+    /// </summary>
+    public interface ITreeEnumerator
+    {
+        IEnumerable<ITreeEnumerator_Node> GetRootNodes();
+        IEnumerable<ITreeEnumerator_Node> GetChildren(String TreeNodeId);
+        /// <summary>
+        /// Turns the chosen node Ids into a single stored value; TranslateSelectedValueToTreeNode
+        /// reverses it.
+        /// </summary>
+        String TranslateTreeNodeToSelectedValue(IEnumerable<String> aTreeNodeIds);
+        
+        IEnumerable<String> TranslateSelectedValueToTreeNode(String strSavedValue);
+        String GetTreeNodeIdDelimiter();
+ 
+    }
     /// <summary>
     /// Wrapper that passes another tree through unchanged. When bIsDirectory is true it marks every
     /// node as selectable, so folders can be picked as well as files.

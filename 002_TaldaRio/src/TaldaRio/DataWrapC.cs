@@ -10,7 +10,7 @@ namespace TaldaRio
     /// reads delimited text files: a header line of field names, then one record a line, values
     /// separated by commas (tabs in a .tab or .tsv file) and optionally quoted with '"'.
     /// </summary>
-    public class DataWrapC : IDisposable
+    public partial class DataWrapC : IDisposable
     {
         public struct FieldInfo
         {

@@ -222,7 +222,7 @@ namespace TaldaRio.TreeEnumerator
         }
         public string GetTreeNodeIdDelimiter()
         {
-            return "\\";
+            return Path.DirectorySeparatorChar.ToString();
         }
     }
     /// <summary>

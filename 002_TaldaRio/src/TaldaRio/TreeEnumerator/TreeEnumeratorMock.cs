@@ -5,15 +5,15 @@ namespace TaldaRio.TreeEnumerator
     public TreeEnumeratorMock()
     {
       m_rootNode.TreeNodeId = "0";
-      // Builds four top-level items keyed "0" to "3", each with two children keyed "0" and "1";
-      // keys repeat across parents.
+      // Builds four top-level items keyed "0" to "3", each with two children keyed by the item's
+      // key plus "0" and "1", so that every key names one node.
       for (var i = 0; i <= 3; ++i)
       {
         var item = CreateMemNode(i.ToString(), "Item " + (i + 1), m_rootNode);
         AddNode(item);
 
-        AddNode(CreateMemNode("0", "Child Item 1", item));
-        AddNode(CreateMemNode("1", "Child Item 2", item));
+        AddNode(CreateMemNode(i + "0", "Child Item 1", item));
+        AddNode(CreateMemNode(i + "1", "Child Item 2", item));
       }
     }
 

@@ -1,0 +1,95 @@
+// Stand-in for the metadata providers of the commercial query builder control
+// (ActiveDatabaseSoftware.ActiveQueryBuilder): each works through the connection it is given,
+// opening and closing it, and lists the source's tables and views.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+
+namespace ActiveDatabaseSoftware.ActiveQueryBuilder
+{
+    public abstract class BaseMetadataProvider
+    {
+        public DbConnection Connection { get; set; }
+
+        public bool Connected
+        {
+            get { return Connection != null && Connection.State == ConnectionState.Open; }
+        }
+
+        public void Connect()
+        {
+            if (!Connected)
+            {
+                Connection.Open();
+            }
+        }
+
+        public void Disconnect()
+        {
+            if (Connection != null)
+            {
+                Connection.Close();
+            }
+        }
+
+        /// <summary>
+        /// The tables and views of the open connection, from its "Tables" schema collection.
+        /// </summary>
+        internal virtual List<MetadataItem> LoadItems()
+        {
+            List<MetadataItem> items = new List<MetadataItem>();
+            DataTable tables = Connection.GetSchema("Tables");
+            string typeColumn = tables.Columns.Contains("TABLE_TYPE") ? "TABLE_TYPE" : (tables.Columns.Contains("TYPE") ? "TYPE" : null);
+            string schemaColumn = tables.Columns.Contains("TABLE_SCHEMA") ? "TABLE_SCHEMA" : (tables.Columns.Contains("OWNER") ? "OWNER" : null);
+            foreach (DataRow row in tables.Rows)
+            {
+                string type = typeColumn == null ? "" : Convert.ToString(row[typeColumn]);
+                string schema = schemaColumn == null ? "" : Convert.ToString(row[schemaColumn]);
+                items.Add(NewItem(schema, Convert.ToString(row["TABLE_NAME"]), type));
+            }
+            return items;
+        }
+
+        protected static MetadataItem NewItem(string schema, string name, string type)
+        {
+            string fullName = string.IsNullOrEmpty(schema) ? name : schema + "." + name;
+            bool isView = type.IndexOf("VIEW", StringComparison.OrdinalIgnoreCase) >= 0;
+            return new MetadataItem(fullName, isView ? MetadataType.View : MetadataType.Table);
+        }
+    }
+
+    /// <summary>
+    /// ODBC sources are asked through information_schema.tables (Mono's ODBC schema collections
+    /// do not work).
+    /// </summary>
+    public class ODBCMetadataProvider : BaseMetadataProvider
+    {
+        internal override List<MetadataItem> LoadItems()
+        {
+            List<MetadataItem> items = new List<MetadataItem>();
+            using (DbCommand command = Connection.CreateCommand())
+            {
+                command.CommandText = "SELECT table_schema, table_name, table_type FROM information_schema.tables ORDER BY table_schema, table_name";
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        string schema = reader.IsDBNull(0) ? "" : reader.GetString(0);
+                        string type = reader.IsDBNull(2) ? "" : reader.GetString(2);
+                        items.Add(NewItem(schema, reader.GetString(1), type));
+                    }
+                }
+            }
+            return items;
+        }
+    }
+
+    public class OracleMetadataProvider : BaseMetadataProvider
+    {
+    }
+
+    public class OLEDBMetadataProvider : BaseMetadataProvider
+    {
+    }
+}

@@ -60,8 +60,8 @@ namespace ActiveDatabaseSoftware.ActiveQueryBuilder
     }
 
     /// <summary>
-    /// ODBC sources are asked through information_schema.tables (Mono's ODBC schema collections
-    /// do not work).
+    /// ODBC sources are asked through information_schema.tables, without its system schemas
+    /// (Mono's ODBC schema collections do not work).
     /// </summary>
     public class ODBCMetadataProvider : BaseMetadataProvider
     {
@@ -70,7 +70,15 @@ namespace ActiveDatabaseSoftware.ActiveQueryBuilder
             List<MetadataItem> items = new List<MetadataItem>();
             using (DbCommand command = Connection.CreateCommand())
             {
-                command.CommandText = "SELECT table_schema, table_name, table_type FROM information_schema.tables ORDER BY table_schema, table_name";
+                command.CommandText = "SELECT table_schema, table_name, table_type FROM information_schema.tables " +
+                                      "WHERE table_schema <> ? AND table_schema <> ? ORDER BY table_schema, table_name";
+                // The system schemas are left out.
+                foreach (string schema in new string[] { "information_schema", "pg_catalog" })
+                {
+                    DbParameter parameter = command.CreateParameter();
+                    parameter.Value = schema;
+                    command.Parameters.Add(parameter);
+                }
                 using (DbDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())

@@ -35,6 +35,7 @@ namespace TaldaRio.Hdfs
 
 			m_labelConnection.SetBounds(12, 15, 70, 20);
 			m_labelConnection.Text = "Connection:";
+			m_textConnection.Name = "textBox_Connection";
 			m_textConnection.SetBounds(85, 12, 242, 20);
 			m_textConnection.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			m_textConnection.Text = connection;

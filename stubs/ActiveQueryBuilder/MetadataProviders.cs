@@ -36,9 +36,8 @@ namespace ActiveDatabaseSoftware.ActiveQueryBuilder
         /// <summary>
         /// The tables and views of the open connection, from its "Tables" schema collection.
         /// </summary>
-        internal virtual List<MetadataItem> LoadItems()
+        internal virtual IEnumerable<MetadataItem> LoadItems()
         {
-            List<MetadataItem> items = new List<MetadataItem>();
             DataTable tables = Connection.GetSchema("Tables");
             string typeColumn = tables.Columns.Contains("TABLE_TYPE") ? "TABLE_TYPE" : (tables.Columns.Contains("TYPE") ? "TYPE" : null);
             string schemaColumn = tables.Columns.Contains("TABLE_SCHEMA") ? "TABLE_SCHEMA" : (tables.Columns.Contains("OWNER") ? "OWNER" : null);
@@ -46,9 +45,8 @@ namespace ActiveDatabaseSoftware.ActiveQueryBuilder
             {
                 string type = typeColumn == null ? "" : Convert.ToString(row[typeColumn]);
                 string schema = schemaColumn == null ? "" : Convert.ToString(row[schemaColumn]);
-                items.Add(NewItem(schema, Convert.ToString(row["TABLE_NAME"]), type));
+                yield return NewItem(schema, Convert.ToString(row["TABLE_NAME"]), type);
             }
-            return items;
         }
 
         protected static MetadataItem NewItem(string schema, string name, string type)
@@ -65,9 +63,11 @@ namespace ActiveDatabaseSoftware.ActiveQueryBuilder
     /// </summary>
     public class ODBCMetadataProvider : BaseMetadataProvider
     {
-        internal override List<MetadataItem> LoadItems()
+        /// <summary>
+        /// Each item is given as its row is read, so a caller that stops early ends the query.
+        /// </summary>
+        internal override IEnumerable<MetadataItem> LoadItems()
         {
-            List<MetadataItem> items = new List<MetadataItem>();
             using (DbCommand command = Connection.CreateCommand())
             {
                 command.CommandText = "SELECT table_schema, table_name, table_type FROM information_schema.tables " +
@@ -85,11 +85,10 @@ namespace ActiveDatabaseSoftware.ActiveQueryBuilder
                     {
                         string schema = reader.IsDBNull(0) ? "" : reader.GetString(0);
                         string type = reader.IsDBNull(2) ? "" : reader.GetString(2);
-                        items.Add(NewItem(schema, reader.GetString(1), type));
+                        yield return NewItem(schema, reader.GetString(1), type);
                     }
                 }
             }
-            return items;
         }
     }
 

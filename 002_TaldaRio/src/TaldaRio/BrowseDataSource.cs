@@ -826,7 +826,7 @@ namespace TaldaRio
 		{
 			get
 			{
-				return GetRecordText() + ", " + GetFieldText() + ", " + GetFileInfoText();
+				return GetRecordText() + ", " + GetFieldText() + GetFileInfoText();
 			}
 		}
 

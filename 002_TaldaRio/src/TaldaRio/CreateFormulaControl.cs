@@ -603,7 +603,7 @@ namespace TaldaRio
                     treeView_Saved.SelectedNode.Remove();
                 }
             }
-            button_Delete.Enabled = GetSavedTreeNode().Nodes.Count == 0;
+            button_Delete.Enabled = GetSavedTreeNode().Nodes.Count != 0;
             button_Rename.Enabled = button_Delete.Enabled;
             button_Apply.Enabled = button_Delete.Enabled;
         }

@@ -53,8 +53,8 @@ namespace TaldaRio
         }
 
         /// <summary>
-        /// A setting of an installed data set; when it is missing, "" or, when bRequired, an
-        /// exception.
+        /// A setting of an installed data set. A data set that is not installed throws; a missing
+        /// setting gives "", or throws when bRequired.
         /// </summary>
         public static string getDatasetSetting(string strProduct, string strKey, string strSetting, bool bRequired)
         {
@@ -64,8 +64,9 @@ namespace TaldaRio
             object value = null;
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\TELBELOR\Dalladex\" + strProduct + @"\" + strKey))
             {
-                if (key != null)
-                    value = key.GetValue(strSetting);
+                if (key == null)
+                    throw new Exception("There is no " + strProduct + " data set " + strKey + ".");
+                value = key.GetValue(strSetting);
             }
             if (value != null)
                 return value.ToString();

@@ -91,7 +91,8 @@ namespace TaldaRio
                 nFormat = DWC_GetFileFormat2(strConnection, true);
             if (nFormat == DWDB_ODBC)
             {
-                int nBar = strConnection.LastIndexOf('|');
+                // The query follows the first '|', as a query may itself hold "||".
+                int nBar = strConnection.IndexOf('|');
                 if (nBar <= 0)
                     throw new Exception("There is no query in the connection: " + strConnection);
                 bool bMetadataOnly = false;
@@ -405,17 +406,10 @@ namespace TaldaRio
         /// <summary>
         /// The format number of a connection: its prefix ("odbc:" 23, "oci:" 17, ...), else a file's
         /// extension (.mdb 1, .accdb 24, .xls 8, .xlsx 50); -1 for anything else, such as delimited
-        /// text. An "aka:" alias is looked up first. bRead: every format here is only read, so it
-        /// changes nothing.
+        /// text. bRead: every format here is only read, so it changes nothing.
         /// </summary>
         public static int DWC_GetFileFormat2(string strConnection, bool bRead)
         {
-            if (strConnection.StartsWith("aka:", StringComparison.OrdinalIgnoreCase))
-            {
-                string strTranslated = TELBELOR_TranslateAlias(strConnection);
-                if (strTranslated != "")
-                    strConnection = strTranslated;
-            }
             string[] prefixes = { "oci:", "odb:", "gdb:", "odbc:", "sdbc:", "sdb:", "vlmn:", "tdbl:", "ocib:", "ssvb:" };
             int[] formats = { 17, 18, 20, DWDB_ODBC, 26, 28, 29, 41, 43, 44 };
             for (int i = 0; i < prefixes.Length; i++)
@@ -423,14 +417,14 @@ namespace TaldaRio
                 if (strConnection.StartsWith(prefixes[i], StringComparison.OrdinalIgnoreCase))
                     return formats[i];
             }
-            int nBar = strConnection.LastIndexOf('|');
-            string strExt = Path.GetExtension(nBar > 0 ? strConnection.Substring(0, nBar) : strConnection).ToLowerInvariant();
-            switch (strExt)
+            int nBar = strConnection.IndexOf('|');
+            string strFile = nBar > 0 ? strConnection.Substring(0, nBar) : strConnection;
+            string[] extensions = { ".mdb", ".accdb", ".xls", ".xlsx" };
+            int[] fileFormats = { DWDB_ACCESS, 24, DWDB_EXCEL97, DWDB_XLSX };
+            for (int i = 0; i < extensions.Length; i++)
             {
-                case ".mdb": return DWDB_ACCESS;
-                case ".accdb": return 24;
-                case ".xls": return DWDB_EXCEL97;
-                case ".xlsx": return DWDB_XLSX;
+                if (strFile.EndsWith(extensions[i], StringComparison.OrdinalIgnoreCase))
+                    return fileFormats[i];
             }
             return -1;
         }

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using TaldaRio;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The query dialog as a caller opens it through CallBuildQuery, and the connection rules of
+    /// DotNetSlaveControl that need no database server.
+    /// </summary>
+    public class QueryBuilderTests
+    {
+        private static string NewFolder()
+        {
+            string strFolder = Path.Combine(Path.GetTempPath(), "query_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(strFolder);
+            return strFolder;
+        }
+
+        private static string NewCsv()
+        {
+            string strFile = Path.Combine(NewFolder(), "people.csv");
+            File.WriteAllText(strFile, "name,age\nAnn,31\nBob,42\n");
+            return strFile;
+        }
+
+        /// <summary>
+        /// Runs the call while a timer hands each shown window (dialogs, message boxes) to
+        /// onWindow once; onWindow must close it.
+        /// </summary>
+        private static void WhileModal(Action<Form> onWindow, Action call)
+        {
+            HashSet<Form> seen = new HashSet<Form>();
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 100;
+                timer.Tick += delegate
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (form.Visible && seen.Add(form))
+                        {
+                            onWindow(form);
+                        }
+                    }
+                };
+                timer.Start();
+                call();
+            }
+        }
+
+        private static Control Find(Control parent, Func<Control, bool> match)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (match(child))
+                {
+                    return child;
+                }
+                Control found = Find(child, match);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        private static Control Named(Control parent, string name)
+        {
+            return Find(parent, c => c.Name == name);
+        }
+
+        private static Button Labelled(Control parent, string text)
+        {
+            return (Button)Find(parent, c => c is Button && c.Text == text);
+        }
+
+        private static CallBuildQuery Call(int nFormat, string strConnection, string strPrevQuery, string strTempPath, Action<Form> onWindow)
+        {
+            CallBuildQuery call = null;
+            WhileModal(onWindow, () => call = new CallBuildQuery(nFormat, strConnection, strPrevQuery, "", strTempPath, () => { }, null, new Point(400, 300)));
+            return call;
+        }
+
+        [Fact]
+        public void BuildQueryOpensOnAFileAndReturnsTheQuery()
+        {
+            string strFile = NewCsv();
+            int nFormat = DataWrapC.DWC_GetFileFormat2(strFile, true);
+            string strTableError = null;
+            CallBuildQuery call = Call(nFormat, strFile, "SELECT name FROM people", Path.GetTempPath(), form =>
+            {
+                Assert.IsType<BuildQuery>(form);
+                // A file has no table list: the Tables tab shows why, and the query opens in the
+                // SQL editor.
+                strTableError = Named(form, "textBoxError").Text;
+                Assert.Equal("SELECT name FROM people", Named(form, "richTextBox_SQL").Text);
+                Labelled(form, "OK").PerformClick();
+            });
+            Assert.StartsWith("Get Table List Error: ", strTableError);
+            Assert.Equal("SELECT name FROM people", call.m_strQuery);
+            Assert.Equal(strFile + "|SELECT name FROM people", call.m_strResult);
+
+            // A geodatabase query loses its "gdb:" in the dialog and gets it back in the result;
+            // Cancel gives no result.
+            call = Call(20, strFile, "gdb:roads", Path.GetTempPath(), form =>
+            {
+                Assert.Equal("roads", Named(form, "richTextBox_SQL").Text);
+                Labelled(form, "OK").PerformClick();
+            });
+            Assert.Equal(strFile + "|gdb:roads", call.m_strResult);
+            call = Call(nFormat, strFile, "", Path.GetTempPath(), form => Labelled(form, "Cancel").PerformClick());
+            Assert.Equal("", call.m_strResult);
+        }
+
+        [Fact]
+        public void CallBuildQueryRoutesHdfsAndThe32BitHelper()
+        {
+            // HDFS formats open the HDFS browser; a connection edited there is handed back.
+            List<Form> windows = new List<Form>();
+            CallBuildQuery call = Call(52, "hdfs://namenode", "/data/a.csv", Path.GetTempPath(), form =>
+            {
+                windows.Add(form);
+                Named(form, "textBox_Connection").Text = "hdfs://other";
+                Labelled(form, "OK").PerformClick();
+            });
+            Assert.IsType<TaldaRio.Hdfs.HDFS_BrowserGUI>(Assert.Single(windows));
+            Assert.Equal("hdfs://other|", call.m_strResult);
+            Assert.True(call.BuildQueryChangedConnection());
+
+            call = Call(53, "hdfs://namenode", "", Path.GetTempPath(), form => Labelled(form, "OK").PerformClick());
+            Assert.Equal("hdfs://namenode|", call.m_strResult);
+            Assert.False(call.BuildQueryChangedConnection());
+
+            // In a 64-bit process a "32bit:" connection goes to the 32-bit helper beside the
+            // library, not to the dialog: the helper is missing here, which is reported, and
+            // there is no result. The request file holds the connection without the marker.
+            Assert.Equal(8, IntPtr.Size);
+            string strTemp = NewFolder() + Path.DirectorySeparatorChar;
+            windows.Clear();
+            call = Call(23, "32bit:odbc:DSN=Sales", "SELECT 1", strTemp, form => { windows.Add(form); form.Close(); });
+            Assert.False(Assert.Single(windows) is BuildQuery);
+            Assert.Equal("", call.m_strResult);
+            string strRequest = File.ReadAllText(Directory.GetFiles(strTemp, "*.log").Single(), Encoding.Unicode);
+            Assert.Equal("CONNECTION=odbc:DSN=Sales\r\nPREV=SELECT 1\r\n", strRequest.Replace(Environment.NewLine, "\r\n"));
+        }
+
+        [Fact]
+        public void OdbcPrefixIsStrippedBeforeConnecting()
+        {
+            // The driver manager reports the driver named after the prefix, so the prefix was
+            // taken off; without a server the test fails with the driver's message.
+            string strError = "";
+            TestDatabaseConnections test = new TestDatabaseConnections("odbc:Driver={No Such Driver}", 23, Path.GetTempPath());
+            Assert.False(test.TestConnection(ref strError));
+            Assert.Contains("Can't open lib 'No Such Driver'", strError);
+
+            // The query builder tab connects first, and its failure ends the dialog before it
+            // is shown.
+            Exception e = Assert.Throws<Exception>(() => new BuildQuery(23, "odbc:Driver={No Such Driver}", "", null, new Point(400, 300)));
+            Assert.StartsWith("Connection Error:\r\n", e.Message);
+            Assert.Contains("Can't open lib 'No Such Driver'", e.Message);
+        }
+
+        [Fact]
+        public void QueryBuilderTakesOnlyASelectItCanRead()
+        {
+            using (BuildQuery bq = new BuildQuery(DataWrapC.DWC_GetFileFormat2(NewCsv(), true), NewCsv(), "", null, new Point(400, 300)))
+            {
+                Assert.False(bq.VQB_SyncSQL("SELECT a, COUNT(*) AS n FROM t LEFT JOIN u ON t.id = u.id WHERE b NOT IN (SELECT c FROM v) GROUP BY a ORDER BY n DESC"));
+
+                // Anything else is shown as a parsing error and reported back.
+                List<string> captions = new List<string>();
+                foreach (string strSql in new[] { "DELETE FROM t", "SELECT * FROM t WHERE" })
+                {
+                    WhileModal(form => { captions.Add(form.Text); form.Close(); }, () => Assert.True(bq.VQB_SyncSQL(strSql), strSql));
+                }
+                Assert.Equal(Enumerable.Repeat("Parsing error", 2), captions);
+            }
+        }
+    }
+}

@@ -31,8 +31,9 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs the call while a timer hands each shown window (dialogs, message boxes) to
-        /// onWindow once; onWindow must close it.
+        /// Runs the call while a timer hands each window it shows on this thread (dialogs,
+        /// message boxes) to onWindow once; onWindow must close it. Windows of tests running on
+        /// other threads are left alone.
         /// </summary>
         private static void WhileModal(Action<Form> onWindow, Action call)
         {
@@ -44,7 +45,7 @@ namespace Tests
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        if (form.Visible && seen.Add(form))
+                        if (form.Visible && !form.InvokeRequired && seen.Add(form))
                         {
                             onWindow(form);
                         }

@@ -87,6 +87,10 @@ namespace PortfolioDataManager
                                                  "DataInstall.exe", "DataInstallCmd.exe", 
                                                  "7z.dll", "TaldaRio.dll", @"TELBELOR_7ZipClient.dll" };
         public static string RootProgram = "DataInstall.exe";
+        // Install tree selections: entries joined by entrydelimiter, each "product" or
+        // "product" + nodedelimiter + "set".
+        public static string entrydelimiter = "^";
+        public static string nodedelimiter = "|";
         static public string DataInstallIniPath = null;
 
         static public Dictionary<string, bool> DataSets = new Dictionary<string,bool>();

@@ -432,7 +432,7 @@ namespace PortfolioDataManager
             // The log file itself is put first in the delete list, so it is removed along with the
             // installed files and no uninstall record is left behind.
             m_listFiles.Insert(0, m_strLogFilePath);
-            TaldaRio.DirectoryCopy.DeleteFileList.Delete(m_strRootDir, m_listFiles, progress);
+            TaldaRio.DirectoryCopy.DeleteFileList.Delete(m_strRootDir, m_listFiles, (TaldaRio._7ZipClient.IProgress)progress);
 
             if (progress != null) progress.SetText("Cleaning Registry", true);
             foreach (RegistryValue v in m_listRegLocalMachineValues)

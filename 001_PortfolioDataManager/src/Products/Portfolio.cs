@@ -283,7 +283,7 @@ namespace PortfolioDataManager.Products
                 if (progress != null)
                     progress.SetText("Copying " + strRegName);
 
-                DirectoryCopy.DirectoryCopy.Copy(strLocalStuff, strDbStuff, log.m_listFiles, progress);
+                TaldaRio.DirectoryCopy.DirectoryCopy.Copy(strLocalStuff, strDbStuff, log.m_listFiles, progress);
             }
 
         }

@@ -74,10 +74,12 @@ namespace PortfolioDataManager
         static private double dMinimumInstalledVersion = -1;
 
         /// <summary>
-        /// Admins install under Program Files, others under the common application data folder.
+        /// Admins install under Program Files, others under the common application data folder
+        /// (admins too where there is no Program Files folder, as under Mono, where the empty
+        /// path would make the folder relative to the working directory).
         /// DefaultUninstallProgramDir follows the same split.
         /// </summary>
-        public static string DefaultInstallDir = Path.Combine(Environment.GetFolderPath(IsUserAdministrator() ? Environment.SpecialFolder.ProgramFiles : Environment.SpecialFolder.CommonApplicationData), ProgramDataFolder);
+        public static string DefaultInstallDir = Path.Combine(Environment.GetFolderPath(IsUserAdministrator() && Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Length > 0 ? Environment.SpecialFolder.ProgramFiles : Environment.SpecialFolder.CommonApplicationData), ProgramDataFolder);
         public static string DefaultUninstallProgramDir = (IsUserAdministrator() ? DefaultInstallDir : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ProgramDataFolder)) + "\\Installer";
         public static string ProgramDataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Dalladex\\TELBELORDataManager");
 

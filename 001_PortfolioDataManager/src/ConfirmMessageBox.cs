@@ -54,6 +54,7 @@ namespace PortfolioDataManager
             this.textBox_List.ScrollBars = ScrollBars.Both;
             this.textBox_List.Size = new Size(376, 160);
             this.textBox_List.TabIndex = 1;
+            this.textBox_List.TabStop = false;
             // 
             // button_Yes
             // 

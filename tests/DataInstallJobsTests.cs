@@ -22,7 +22,7 @@ namespace Tests
     /// A temp copy of the sample media, with every folder the program writes settings to
     /// (Constants) pointed into the same temp folder. Dispose restores the settings, the working
     /// directory and the exit code, and removes what the runs left: the folder, the uninstaller's
-    /// registry key and compatibility value, and the Portfolio workspace folder.
+    /// registry keys and compatibility value, and the Portfolio workspace folder.
     /// </summary>
     internal sealed class DataInstallSandbox : IDisposable
     {
@@ -33,8 +33,9 @@ namespace Tests
         readonly string m_strCwd = Directory.GetCurrentDirectory();
         readonly string[] m_saved;
         readonly string[] m_savedInstallerFiles = Constants.InstallerFiles;
-        readonly bool m_bAlroViaExisted, m_bWorkspaceExisted;
-        readonly string m_strWorkspace = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "TelbelorDataProducts/Portfolio/DemographicsUS2013");
+        readonly List<KeyValuePair<RegistryKey, string>> m_listNewKeys = new List<KeyValuePair<RegistryKey, string>>();
+        readonly bool m_bWorkspaceExisted;
+        readonly string m_strWorkspace = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "TelbelorDataProducts");
 
         /// <summary>
         /// dataSets, when given, replaces the media's [DataSets] list.
@@ -64,9 +65,28 @@ namespace Tests
             Constants.DataInstallIniPath = null;
             Constants.HelpLink = "";
 
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(AlroViaKey))
-                m_bAlroViaExisted = key != null;
+            NoteNewKeys(Registry.LocalMachine, AlroViaKey);
+            NoteNewKeys(Registry.LocalMachine, DataProductsKey);
+            NoteNewKeys(Registry.CurrentUser, CompatKey);
             m_bWorkspaceExisted = Directory.Exists(m_strWorkspace);
+        }
+
+        public const string DataProductsKey = @"SOFTWARE\TELBELOR\DataProducts";
+
+        /// <summary>
+        /// Notes the keys on the path to strKey that do not exist yet, deepest first.
+        /// </summary>
+        void NoteNewKeys(RegistryKey root, string strKey)
+        {
+            for (string strPath = strKey; strPath.Length > 0; strPath = strPath.Substring(0, Math.Max(strPath.LastIndexOf('\\'), 0)))
+            {
+                using (RegistryKey key = root.OpenSubKey(strPath))
+                {
+                    if (key != null)
+                        return;
+                }
+                m_listNewKeys.Add(new KeyValuePair<RegistryKey, string>(root, strPath));
+            }
         }
 
         public string ProgramLog
@@ -195,8 +215,18 @@ namespace Tests
                 if (key != null)
                     key.DeleteValue(Path.Combine(Installer, Constants.RootProgram), false);
             }
-            if (!m_bAlroViaExisted)
-                Registry.LocalMachine.DeleteSubKeyTree(AlroViaKey, false);
+            // The keys the runs made: the uninstaller's and DataProducts go whole, their new
+            // parents when nothing else has come into them.
+            foreach (KeyValuePair<RegistryKey, string> kvp in m_listNewKeys)
+            {
+                if (kvp.Value == AlroViaKey || kvp.Value == DataProductsKey)
+                    kvp.Key.DeleteSubKeyTree(kvp.Value, false);
+                bool bEmpty;
+                using (RegistryKey key = kvp.Key.OpenSubKey(kvp.Value))
+                    bEmpty = key != null && key.SubKeyCount == 0 && key.ValueCount == 0;
+                if (bEmpty)
+                    kvp.Key.DeleteSubKey(kvp.Value, false);
+            }
             if (!m_bWorkspaceExisted && Directory.Exists(m_strWorkspace))
                 Directory.Delete(m_strWorkspace, true);
             if (Directory.Exists(Root))

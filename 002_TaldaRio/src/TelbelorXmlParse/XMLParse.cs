@@ -296,7 +296,10 @@ namespace TelbelorXmlParse
             }
             m_tag = EXMLTag.None;
             if (m_input.Peek() == '&')
+            {
+                GetNext();
                 return ReadEntity();
+            }
             return m_tag;
         }
         /// <summary>

@@ -51,7 +51,8 @@ namespace PortfolioDataManager
         /// Places the data files named by the ini (relative to strLastDir) in strDestPath and
         /// registers them. bNetwork registers the data where they lie and keeps only the undo log
         /// and settings in strDestPath. bPrepareNetworkInstall copies the data and the product ini
-        /// to strDestPath, unpacked, and registers nothing unless bNetwork is also set. progress is null in silent runs.
+        /// to strDestPath, unpacked, and registers nothing unless bNetwork is also set. progress
+        /// is null in silent runs.
         /// </summary>
         public void Install(ref string strLastDir, string strDestPath, bool bNetwork, WizardProgress progress, bool bPrepareNetworkInstall)
         {

@@ -25,6 +25,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <dirent.h>
+#include <unistd.h>
 #include <sys/stat.h>
 
 typedef uint16_t wchar16;
@@ -571,9 +572,8 @@ int TELBELOR_CFD_TestFormulaLastErrorPos(FormulaEngine *e)
 const wchar16 *TELBELOR_CFD_ShowDialogExport(FormulaEngine *e, int nFieldName)
 {
 	static const char *types[] = {"number", "string", "spatial"};
-	char *line = NULL;
-	size_t size = 0;
-	ssize_t n;
+	char *line, c;
+	size_t size, n = 0;
 
 	printf("Fields:\n");
 	for (int i = 0; i < e->numFields; i++) {
@@ -584,16 +584,18 @@ const wchar16 *TELBELOR_CFD_ShowDialogExport(FormulaEngine *e, int nFieldName)
 	printf("Formula: ");
 	fflush(stdout);
 
-	clearerr(stdin);
-	n = getline(&line, &size, stdin);
-	if (n < 0)
-		n = 0;
-	while (n > 0 && (line[n - 1] == '\n' || line[n - 1] == '\r'))
+	/* Read a byte at a time, so nothing past the line is taken from standard input. */
+	line = malloc(size = 256);
+	while (read(0, &c, 1) == 1 && c != '\n') {
+		if (n + 1 >= size)
+			line = realloc(line, size *= 2);
+		line[n++] = c;
+	}
+	while (n > 0 && line[n - 1] == '\r')
 		n--;
-	if (line)
-		line[n] = 0;
+	line[n] = 0;
 	free(e->formula);
-	e->formula = Utf8To16(line ? line : "");
+	e->formula = Utf8To16(line);
 	free(line);
 	return e->formula;
 }

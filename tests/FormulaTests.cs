@@ -1,0 +1,73 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using TaldaRio;
+using Xunit;
+
+namespace Tests
+{
+    public class FormulaTests
+    {
+        [DllImport("libc")] private static extern int pipe(int[] fds);
+        [DllImport("libc")] private static extern int dup(int fd);
+        [DllImport("libc")] private static extern int dup2(int fd, int fd2);
+        [DllImport("libc")] private static extern int close(int fd);
+        [DllImport("libc")] private static extern IntPtr write(int fd, byte[] buf, IntPtr count);
+
+        /// <summary>
+        /// Runs action with the process's standard input (fd 0, which the native dialog reads)
+        /// reading strInput, then puts the old standard input back.
+        /// </summary>
+        private static T WithStandardInput<T>(string strInput, Func<T> action)
+        {
+            int[] fds = new int[2];
+            Assert.Equal(0, pipe(fds));
+            byte[] bytes = Encoding.UTF8.GetBytes(strInput);
+            write(fds[1], bytes, (IntPtr)bytes.Length);
+            close(fds[1]);
+            int nSaved = dup(0);
+            dup2(fds[0], 0);
+            close(fds[0]);
+            try
+            {
+                return action();
+            }
+            finally
+            {
+                dup2(nSaved, 0);
+                close(nSaved);
+            }
+        }
+
+        [Fact]
+        public void ShowDialogReturnsTheFormulaTypedOnlyOnce()
+        {
+            CreateFormulaDialog dialog = new CreateFormulaDialog();
+            dialog.AddField("Population", "", "Census", "2020", "", "People", false);
+            Assert.Equal("[Population] * 2 // d\u00e9j\u00e0", WithStandardInput("[Population] * 2 // d\u00e9j\u00e0\nnext line\n", dialog.ShowDialog));
+
+            Exception e = Assert.Throws<Exception>(() => dialog.ShowDialog());
+            Assert.Equal("CreateFormulaDialog.ShowDialog can only be called once per instance.", e.Message);
+            Assert.Throws<Exception>(() => dialog.AddField("Age", "", "", "", "", "", false));
+
+            Assert.Equal("", WithStandardInput("", new CreateFormulaDialog().ShowDialog));
+        }
+
+        [Fact]
+        public void MetricSwitchRewritesOnlyQuotedUnits()
+        {
+            int nDistance = -1, nArea = -1;
+            for (int i = 0; i < CreateFormulaDialog.TELBELOR_CFD_GetNumFunctions(); i++)
+            {
+                string strName = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoName);
+                if (strName == "Distance") nDistance = i;
+                if (strName == "Area") nArea = i;
+            }
+            int nEdit = CreateFormulaDialog.TELBELOR_CFD_FunctionInfoEditText;
+            Assert.Equal("Distance(Point1, Point2, \"Mi\")", CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(nDistance, nEdit, false));
+            Assert.Equal("Distance(Point1, Point2, \"Km\")", CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(nDistance, nEdit, true));
+            Assert.Equal("Area(SpatialObj, \"SqKm\")", CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(nArea, nEdit, true));
+            Assert.Equal("Spatial", CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(nArea, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoCategory, true));
+        }
+    }
+}

@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Windows.Forms;
 using TaldaRio;
 using Xunit;
 
@@ -51,6 +54,103 @@ namespace Tests
             Assert.Throws<Exception>(() => dialog.AddField("Age", "", "", "", "", "", false));
 
             Assert.Equal("", WithStandardInput("", new CreateFormulaDialog().ShowDialog));
+        }
+
+        private static T Find<T>(Control parent, string strName) where T : Control
+        {
+            return (T)parent.Controls.Find(strName, true)[0];
+        }
+
+        private static void Raise(Control control, string strMethod, EventArgs e)
+        {
+            control.GetType().GetMethod(strMethod, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        [Fact]
+        public void FormulaControlChecksTheExpressionAndGoesToTheError()
+        {
+            using (Form form = new Form())
+            {
+                CreateFormulaControl control = new CreateFormulaControl();
+                control.SetRegFolder("SOFTWARE\\TELBELOR\\TaldaRioTests\\" + Guid.NewGuid().ToString("N"));
+                control.SetUseMetricUnits(true);
+                control.AddField("Shop:Money", "Sales", CreateFormulaControl.TFormulaVarType.FVT_DOUBLE);
+                form.Controls.Add(control);
+                form.Show();
+
+                TreeView functions = Find<TreeView>(control, "treeView_Functions");
+                Assert.Equal(new[] { "Conditional", "Conversion", "Math", "Operators", "Spatial", "String", "Test" },
+                    functions.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                TreeNode operators = functions.Nodes.Cast<TreeNode>().Single(n => n.Text == "Operators");
+                Assert.Contains(operators.Nodes.Cast<TreeNode>(), n => n.Text == "Boolean AND &&");
+                TreeView variables = Find<TreeView>(control, "treeView_Variables");
+                Assert.Equal("Sales", variables.Nodes[0].Nodes[0].Nodes[0].Text);
+
+                // Double-clicking a function inserts its edit text, here in metric units.
+                functions.SelectedNode = functions.Nodes.Cast<TreeNode>().Single(n => n.Text == "Spatial").Nodes.Cast<TreeNode>().Single(n => n.Text.StartsWith("Distance"));
+                Raise(functions, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal("Distance(Point1, Point2, \"Km\")", control.Expression);
+
+                TextBox error = Find<TextBox>(control, "textBox_Error");
+                LinkLabel goError = Find<LinkLabel>(control, "linkLabel_GoError");
+                Assert.Equal("Unknown field: Point1", error.Text);
+                control.Expression = "[Sales] + Foo(1)";
+                Assert.Equal("Unknown function: Foo", error.Text);
+                Assert.True(goError.Enabled);
+                Raise(goError, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(goError.Links[0]));
+                Assert.Equal(10, control.ExpressionTextBox.SelectionStart);
+
+                control.Expression = "IF [Sales] > 1 THEN Round([Sales], 10) ELSE 0 ENDIF";
+                Assert.Equal("", error.Text);
+                Assert.False(goError.Enabled);
+            }
+        }
+
+        /// <summary>
+        /// The engine's check, through the control: each wrong expression gives its message and
+        /// the position "go to error" selects.
+        /// </summary>
+        [Fact]
+        public void EngineFindsWhatIsWrongAndWhere()
+        {
+            using (Form form = new Form())
+            {
+                CreateFormulaControl control = new CreateFormulaControl();
+                control.SetRegFolder("SOFTWARE\\TELBELOR\\TaldaRioTests\\" + Guid.NewGuid().ToString("N"));
+                control.AddField("Shop", "Sales", CreateFormulaControl.TFormulaVarType.FVT_DOUBLE);
+                control.AddField("Shop", "Name", CreateFormulaControl.TFormulaVarType.FVT_STRING);
+                control.AddField("Shop", "a]b", CreateFormulaControl.TFormulaVarType.FVT_STRING);
+                form.Controls.Add(control);
+                form.Show();
+                TextBox error = Find<TextBox>(control, "textBox_Error");
+                LinkLabel goError = Find<LinkLabel>(control, "linkLabel_GoError");
+
+                string[][] cases = {
+                    new[] { "[Salez] + 1", "Unknown field: Salez", "0" },
+                    new[] { "1 + (2 * [Sales]", "Unbalanced brackets: '(' has no ')'", "4" },
+                    new[] { "[Sales] + 1)", "Unbalanced brackets: ')' without '('", "11" },
+                    new[] { "[Name] = \"abc", "Unbalanced quotes: string not closed", "9" },
+                    new[] { "[Sales + 1", "Unbalanced brackets: '[' has no ']'", "0" },
+                    new[] { "[Sales] *", "Missing operand", "9" },
+                    new[] { "Max([Sales], ) ", "Missing operand", "13" },
+                    new[] { "[Sales] 2", "Missing operator", "8" },
+                    new[] { "IF [Sales] > 1 THEN 1 ENDIF", "Missing ELSE", "22" },
+                    new[] { "/* note", "Comment not closed: '/*' has no '*/'", "0" },
+                };
+                foreach (string[] c in cases)
+                {
+                    control.Expression = c[0];
+                    Assert.Equal(c[1], error.Text);
+                    Raise(goError, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(goError.Links[0]));
+                    Assert.Equal(int.Parse(c[2]), control.ExpressionTextBox.SelectionStart);
+                }
+
+                foreach (string strRight in new[] { "[a]]b] = \"x\" // comment", "[Name] NOT IN (\"a\", \"b\"\"c\") AND NOT ([Sales] <= -1.5e3)", "name /* bare, any case */ != \"\"" })
+                {
+                    control.Expression = strRight;
+                    Assert.Equal("", error.Text);
+                }
+            }
         }
 
         [Fact]

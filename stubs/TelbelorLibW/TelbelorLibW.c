@@ -630,7 +630,7 @@ const wchar16 *DWC_HdfsBrowserDirectoryList(HdfsBrowser *b, const wchar16 *path)
 
 	sprintf(folder, "%s/%s", b->root, relative);
 	free(relative);
-	dir = opendir(folder);
+	dir = *b->root ? opendir(folder) : NULL; /* no folder named: nothing to connect to */
 	if (!dir) {
 		free(folder);
 		return NULL;

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using TaldaRio;
 using TaldaRio.Hdfs;
 using TaldaRio.TreeEnumerator;
 using Xunit;
@@ -49,6 +52,57 @@ namespace Tests
             Assert.False(nodes[0].IsSelectable);
             Assert.Empty(tree.GetChildren("/beta"));
             Assert.Equal("Could not connect to WebHDFS Server", new TreeEnumeratorHDFS("/", strRoot + "_gone").GetRootNodes().Single().Description);
+        }
+
+        /// <summary>
+        /// Shows CallBuildQuery's HDFS browser for nFormat with a timer that hands the open
+        /// browser to answer, and returns the call.
+        /// </summary>
+        private static CallBuildQuery BrowseHdfs(int nFormat, string strConnection, string strPrevPath, Action<HDFS_BrowserGUI, TreeEnumeratorGUI> answer)
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                HDFS_BrowserGUI form = Application.OpenForms.OfType<HDFS_BrowserGUI>().FirstOrDefault();
+                if (form == null)
+                    return;
+                timer.Stop();
+                answer(form, form.Controls.OfType<TreeEnumeratorGUI>().Single());
+            };
+            timer.Start();
+            try
+            {
+                return new CallBuildQuery(nFormat, strConnection, strPrevPath, "", Path.GetTempPath(), null, null, Point.Empty);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CallBuildQueryBrowsesHdfsAndReturnsConnectionAndPath()
+        {
+            string strRoot = NewHdfsRoot();
+            string strOther = NewHdfsRoot();
+            File.WriteAllText(Path.Combine(strOther, "beta", "inner.csv"), "x");
+            string strPreselected = null;
+            CallBuildQuery call = BrowseHdfs(52, strRoot, "/alpha/deep.csv", (form, picker) =>
+            {
+                strPreselected = picker.GetSelection();
+                form.Controls.Find("textBox_Connection", true)[0].Text = strOther;
+                form.Controls.OfType<Button>().Single(b => b.Text == "Connect").PerformClick();
+                int nFound, nNotFound;
+                picker.SetSelection(new[] { "/beta/inner.csv" }, out nFound, out nNotFound);
+                form.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            });
+            Assert.Equal("/alpha/deep.csv", strPreselected);
+            Assert.Equal(strOther + "|/beta/inner.csv", call.m_strResult);
+            Assert.True(call.BuildQueryChangedConnection());
+
+            call = BrowseHdfs(53, strRoot, "", (form, picker) => form.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick());
+            Assert.Equal("", call.m_strResult);
+            Assert.False(call.BuildQueryChangedConnection());
         }
     }
 }

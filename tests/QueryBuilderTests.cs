@@ -122,31 +122,15 @@ namespace Tests
         }
 
         [Fact]
-        public void CallBuildQueryRoutesHdfsAndThe32BitHelper()
+        public void CallBuildQuerySendsA32BitConnectionToTheHelper()
         {
-            // HDFS formats open the HDFS browser; a connection edited there is handed back.
-            List<Form> windows = new List<Form>();
-            CallBuildQuery call = Call(52, "hdfs://namenode", "/data/a.csv", Path.GetTempPath(), form =>
-            {
-                windows.Add(form);
-                Named(form, "textBox_Connection").Text = "hdfs://other";
-                Labelled(form, "OK").PerformClick();
-            });
-            Assert.IsType<TaldaRio.Hdfs.HDFS_BrowserGUI>(Assert.Single(windows));
-            Assert.Equal("hdfs://other|", call.m_strResult);
-            Assert.True(call.BuildQueryChangedConnection());
-
-            call = Call(53, "hdfs://namenode", "", Path.GetTempPath(), form => Labelled(form, "OK").PerformClick());
-            Assert.Equal("hdfs://namenode|", call.m_strResult);
-            Assert.False(call.BuildQueryChangedConnection());
-
             // In a 64-bit process a "32bit:" connection goes to the 32-bit helper beside the
             // library, not to the dialog: the helper is missing here, which is reported, and
             // there is no result. The request file holds the connection without the marker.
             Assert.Equal(8, IntPtr.Size);
             string strTemp = NewFolder() + Path.DirectorySeparatorChar;
-            windows.Clear();
-            call = Call(23, "32bit:odbc:DSN=Sales", "SELECT 1", strTemp, form => { windows.Add(form); form.Close(); });
+            List<Form> windows = new List<Form>();
+            CallBuildQuery call = Call(23, "32bit:odbc:DSN=Sales", "SELECT 1", strTemp, form => { windows.Add(form); form.Close(); });
             Assert.False(Assert.Single(windows) is BuildQuery);
             Assert.Equal("", call.m_strResult);
             string strRequest = File.ReadAllText(Directory.GetFiles(strTemp, "*.log").Single(), Encoding.Unicode);

@@ -409,10 +409,10 @@ namespace Tests
                 Assert.Contains("Drivetime Datasets:\n     Drivetime US 2013", strLog.Replace("\r", ""));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "DrivetimeUS2013.dts")));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "Demographics2013.csv")));
-                Assert.Equal(6, box.UndoPointers().Length);
+                Assert.Equal(7, box.UndoPointers().Length);
 
                 strLog = box.Silent(box.Media, false, "/Uninstall", "Calgary:Calgary Streets 2012");
-                DataInstallSandbox.Pump(() => box.UndoPointers().Length == 5);
+                DataInstallSandbox.Pump(() => box.UndoPointers().Length == 6);
                 Assert.Contains("Calgary Datasets\n     Calgary Streets 2012", strLog.Replace("\r", ""));
                 Assert.False(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2012.cydb")));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2013.cydb")));

@@ -28,67 +28,9 @@
 #include <unistd.h>
 #include <sys/stat.h>
 
-typedef uint16_t wchar16;
+#include "../Utf16.h"
 
 /* ---------- UTF-16 helpers ---------- */
-
-static size_t Length16(const wchar16 *s)
-{
-	size_t n = 0;
-	while (s && s[n])
-		n++;
-	return n;
-}
-
-static wchar16 *Utf8To16(const char *s)
-{
-	size_t n = strlen(s), i = 0, o = 0;
-	wchar16 *out = malloc((n + 1) * sizeof(wchar16));
-	while (i < n) {
-		unsigned char c = (unsigned char)s[i];
-		uint32_t cp;
-		int extra = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-		cp = extra == 3 ? c & 0x07 : extra == 2 ? c & 0x0F : extra == 1 ? c & 0x1F : c;
-		for (i++; extra > 0 && i < n; extra--, i++)
-			cp = (cp << 6) | ((unsigned char)s[i] & 0x3F);
-		if (cp >= 0x10000) {
-			cp -= 0x10000;
-			out[o++] = (wchar16)(0xD800 | (cp >> 10));
-			out[o++] = (wchar16)(0xDC00 | (cp & 0x3FF));
-		} else
-			out[o++] = (wchar16)cp;
-	}
-	out[o] = 0;
-	return out;
-}
-
-static char *Utf16To8(const wchar16 *s, size_t n)
-{
-	char *out = malloc(n * 3 + 1);
-	size_t o = 0;
-	for (size_t i = 0; i < n; i++) {
-		uint32_t cp = s[i];
-		if (cp >= 0xD800 && cp < 0xDC00 && i + 1 < n)
-			cp = 0x10000 + ((cp - 0xD800) << 10) + (s[++i] - 0xDC00);
-		if (cp < 0x80)
-			out[o++] = (char)cp;
-		else if (cp < 0x800) {
-			out[o++] = (char)(0xC0 | (cp >> 6));
-			out[o++] = (char)(0x80 | (cp & 0x3F));
-		} else if (cp < 0x10000) {
-			out[o++] = (char)(0xE0 | (cp >> 12));
-			out[o++] = (char)(0x80 | ((cp >> 6) & 0x3F));
-			out[o++] = (char)(0x80 | (cp & 0x3F));
-		} else {
-			out[o++] = (char)(0xF0 | (cp >> 18));
-			out[o++] = (char)(0x80 | ((cp >> 12) & 0x3F));
-			out[o++] = (char)(0x80 | ((cp >> 6) & 0x3F));
-			out[o++] = (char)(0x80 | (cp & 0x3F));
-		}
-	}
-	out[o] = 0;
-	return out;
-}
 
 static wchar16 Lower16(wchar16 c)
 {
@@ -577,7 +519,7 @@ const wchar16 *TELBELOR_CFD_ShowDialogExport(FormulaEngine *e, int nFieldName)
 
 	printf("Fields:\n");
 	for (int i = 0; i < e->numFields; i++) {
-		char *name = Utf16To8(e->fields[i].name, Length16(e->fields[i].name));
+		char *name = Utf16To8N(e->fields[i].name, Length16(e->fields[i].name));
 		printf("  [%s] (%s)\n", name, e->fields[i].type >= 0 && e->fields[i].type <= 2 ? types[e->fields[i].type] : "other");
 		free(name);
 	}
@@ -610,7 +552,7 @@ typedef struct {
 void *DWC_OpenHdfsBrowser(const wchar16 *connString)
 {
 	HdfsBrowser *b = calloc(1, sizeof(HdfsBrowser));
-	b->root = Utf16To8(connString, Length16(connString));
+	b->root = Utf16To8N(connString, Length16(connString));
 	return b;
 }
 
@@ -621,7 +563,7 @@ static int CompareNames(const void *a, const void *b)
 
 const wchar16 *DWC_HdfsBrowserDirectoryList(HdfsBrowser *b, const wchar16 *path)
 {
-	char *relative = Utf16To8(path, Length16(path));
+	char *relative = Utf16To8N(path, Length16(path));
 	char *folder = malloc(strlen(b->root) + strlen(relative) + 2);
 	DIR *dir;
 	struct dirent *entry;

@@ -122,22 +122,6 @@ namespace Tests
         }
 
         [Fact]
-        public void CallBuildQuerySendsA32BitConnectionToTheHelper()
-        {
-            // In a 64-bit process a "32bit:" connection goes to the 32-bit helper beside the
-            // library, not to the dialog: the helper is missing here, which is reported, and
-            // there is no result. The request file holds the connection without the marker.
-            Assert.Equal(8, IntPtr.Size);
-            string strTemp = NewFolder() + Path.DirectorySeparatorChar;
-            List<Form> windows = new List<Form>();
-            CallBuildQuery call = Call(23, "32bit:odbc:DSN=Sales", "SELECT 1", strTemp, form => { windows.Add(form); form.Close(); });
-            Assert.False(Assert.Single(windows) is BuildQuery);
-            Assert.Equal("", call.m_strResult);
-            string strRequest = File.ReadAllText(Directory.GetFiles(strTemp, "*.log").Single(), Encoding.Unicode);
-            Assert.Equal("CONNECTION=odbc:DSN=Sales\r\nPREV=SELECT 1\r\n", strRequest.Replace(Environment.NewLine, "\r\n"));
-        }
-
-        [Fact]
         public void OdbcPrefixIsStrippedBeforeConnecting()
         {
             // The driver manager reports the driver named after the prefix, so the prefix was

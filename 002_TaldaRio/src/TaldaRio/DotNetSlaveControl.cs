@@ -426,9 +426,9 @@ namespace TaldaRio {
         var homedir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
         this.m_strMyArgs = strArgs;
-        // The helper must sit in the bin32 folder next to this assembly; the path is quoted
-        // because it may contain spaces.
-        this.m_strExecutable = "\"" + homedir + "\\bin32\\DalladexConnect32.exe\"";
+        // The helper must sit in the bin32 folder next to this assembly. The path is not quoted:
+        // the shell start takes the file name whole, spaces and all.
+        this.m_strExecutable = Path.Combine(homedir, "bin32", "DalladexConnect32.exe");
         // The log file both carries the input to the helper and holds its reply. The process id
         // plus a GUID keeps concurrent calls from sharing a file.
         this.m_strLogFile = strDefaultTempPath + Process.GetCurrentProcess().Id.ToString() + "_" + Guid.NewGuid().ToString() + ".log";

@@ -100,6 +100,25 @@ namespace Tests
             return Directory.Exists(strDir) ? Directory.GetFiles(strDir) : new string[0];
         }
 
+        /// <summary>
+        /// Copies Constants.InstallerFiles from the program's folder into Installer, as
+        /// CopyInstallerFiles does, and runs the copy in an application domain based in that folder
+        /// (the test assembly beside it in test/), so the program loads only what lies there: it
+        /// opens the uninstall wizard, then runs its silent mode with args, with the settings
+        /// pointed into this sandbox.
+        /// </summary>
+        public void RunInstallerCopy(params string[] args)
+        {
+            string strProgramDir = Path.GetDirectoryName(typeof(Constants).Assembly.Location);
+            foreach (string strFile in m_savedInstallerFiles)
+                File.Copy(Path.Combine(strProgramDir, strFile), Path.Combine(Installer, strFile), true);
+            Directory.CreateDirectory(Path.Combine(Installer, "test"));
+            File.Copy(typeof(InstallerCopy).Assembly.Location, Path.Combine(Installer, "test/Tests.dll"));
+            AppDomain domain = AppDomain.CreateDomain("Installer", null, new AppDomainSetup { ApplicationBase = Installer, PrivateBinPath = "test" });
+            InstallerCopy copy = (InstallerCopy)domain.CreateInstanceAndUnwrap("Tests", typeof(InstallerCopy).FullName);
+            copy.Run(new[] { ProgramData, Dest, Installer, Constants.ProgramDataDir }, args);
+        }
+
         public static string SampleMedia()
         {
             for (DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
@@ -234,13 +253,32 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// The program copied into the sandbox's Installer, in its own domain
+    /// (DataInstallSandbox.RunInstallerCopy).
+    /// </summary>
+    public sealed class InstallerCopy : MarshalByRefObject
+    {
+        public void Run(string[] saSettings, string[] args)
+        {
+            Constants.ProgramDataFolder = Constants.DataProductsIniFolder = saSettings[0];
+            Constants.DataProductsIniPath = saSettings[0] + "DataProducts.ini";
+            Constants.DefaultInstallDir = saSettings[1];
+            Constants.DefaultUninstallProgramDir = saSettings[2];
+            Constants.ProgramDataDir = saSettings[3];
+            using (MainWindow main = new MainWindow(new[] { "/Uninstall" }))
+                main.Show();
+            new RunCmdLine().ProcessSilent(args);
+        }
+    }
+
     [Collection("DataInstall")]
     public class DataInstallJobsTests
     {
         [Fact]
         public void InstallWizardInstallsTheCheckedSetsOnceTheLicenceIsAccepted()
         {
-            using (DataInstallSandbox box = new DataInstallSandbox("CalgaryStreets2012.ini,false", "CalgaryStreets2013.ini", "StoreReports2013.ini"))
+            using (DataInstallSandbox box = new DataInstallSandbox("CalgaryStreets2012.ini,false", "CalgaryStreets2013.ini", "StoreReports2013.ini", "CASS2020.ini"))
             {
                 Directory.SetCurrentDirectory(box.Media);
                 using (MainWindow main = new MainWindow(new string[0]))
@@ -255,8 +293,19 @@ namespace Tests
                     next.PerformClick();
                     DataInstallSandbox.Find<TextBox>(main, "textBox_InstallDir").Text = box.Dest;
                     Assert.Equal("&Finish", next.Text);
-                    next.PerformClick();
-                    DataInstallSandbox.Pump(() => next.Text == "&Close");
+                    // Cancel Install (pressed before the run reaches a file) stops it and goes
+                    // back; Finish then installs.
+                    string strError = null;
+                    using (DataInstallSandbox.OnDialog(main, (dialog, texts) => { strError = texts; dialog.Close(); }))
+                    {
+                        next.PerformClick();
+                        DataInstallSandbox.Find<Button>(main.m_wizardProgress, "button_Cancel").PerformClick();
+                        DataInstallSandbox.Pump(() => strError != null);
+                        Assert.Contains("User Canceled", strError);
+                        Assert.Empty(box.UndoPointers());
+                        next.PerformClick();
+                        DataInstallSandbox.Pump(() => next.Text == "&Close");
+                    }
 
                     string strFinish = DataInstallSandbox.Find<TextBox>(main, "textBox_FinishMessage").Text;
                     Assert.Contains("Calgary Streets 2013", strFinish);
@@ -266,11 +315,12 @@ namespace Tests
                 Assert.True(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2013.cydb")));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "Macros/StoreReport.mac")));
                 Assert.False(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2012.cydb")));
+                Assert.True(File.Exists(Path.Combine(box.Root, "Shared/CASS64/ZIP4.dat")));
                 IniFile settings = new IniFile(box.ProgramData + "DataSets/Calgary/CalgaryStreets2013.ini");
                 Assert.Equal(Path.Combine(box.Dest, "CalgaryStreets2013.cydb"), settings.Get("Settings", "CydbFileName"));
                 Assert.Equal("False", settings.Get("Settings", "PublicDataset"));
                 Assert.Equal(Path.Combine(box.Dest, "Macros"), new IniFile(box.ProgramData + "AddOnData/Macros/StoreReports2013.ini").Get("Settings", "Path"));
-                Assert.Equal(2, box.UndoPointers().Length);
+                Assert.Equal(3, box.UndoPointers().Length);
                 Assert.True(File.Exists(box.ProgramLog));
                 Assert.Equal(box.Installer, new IniFile(Constants.DataProductsIniPath).Get("Settings", "DataInstallerPath"));
             }
@@ -283,6 +333,10 @@ namespace Tests
             {
                 box.Silent(box.Media, true, "/Install", "all", "/Path", box.Dest);
                 Assert.Equal(2, box.UndoPointers().Length);
+                // The copy the uninstall key starts removes a set with only its own files.
+                box.RunInstallerCopy(box.Media, "/s", "/Uninstall", "Calgary:Calgary Streets 2013");
+                DataInstallSandbox.Pump(() => box.UndoPointers().Length == 1);
+                Assert.False(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2013.cydb")));
 
                 using (MainWindow main = new MainWindow(new[] { "/Uninstall" }))
                 {
@@ -309,12 +363,12 @@ namespace Tests
                         DataInstallSandbox.Pump(() => strError != null);
                     }
                     Assert.Contains("Are you sure you want to uninstall the following datasets?", strConfirm);
-                    Assert.Contains("Calgary Datasets:", strConfirm);
+                    Assert.Contains("Geocoders:", strConfirm);
                     Assert.Contains("ZIP Centroids 2013", strConfirm);
                     Assert.Contains("User Canceled", strError);
                     // No keeps everything and goes back to the Uninstall page, which shows its
                     // preselection again (none without sets to install).
-                    Assert.Equal(2, box.UndoPointers().Length);
+                    Assert.Single(box.UndoPointers());
                     Assert.Equal("&Finish", next.Text);
                     DataInstallSandbox.Find<Button>(main, "button_All").PerformClick();
 
@@ -409,10 +463,10 @@ namespace Tests
                 Assert.Contains("Drivetime Datasets:\n     Drivetime US 2013", strLog.Replace("\r", ""));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "DrivetimeUS2013.dts")));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "Demographics2013.csv")));
-                Assert.Equal(7, box.UndoPointers().Length);
+                Assert.Equal(8, box.UndoPointers().Length);
 
                 strLog = box.Silent(box.Media, false, "/Uninstall", "Calgary:Calgary Streets 2012");
-                DataInstallSandbox.Pump(() => box.UndoPointers().Length == 6);
+                DataInstallSandbox.Pump(() => box.UndoPointers().Length == 7);
                 Assert.Contains("Calgary Datasets\n     Calgary Streets 2012", strLog.Replace("\r", ""));
                 Assert.False(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2012.cydb")));
                 Assert.True(File.Exists(Path.Combine(box.Dest, "CalgaryStreets2013.cydb")));
@@ -421,6 +475,7 @@ namespace Tests
                 DataInstallSandbox.Pump(() => box.UndoPointers().Length == 0 && !File.Exists(box.ProgramLog));
                 Assert.Equal(0, Environment.ExitCode);
                 Assert.False(Directory.Exists(box.Dest));
+                Assert.False(Directory.Exists(Path.Combine(box.Root, "Shared")));
 
                 strLog = box.Silent(box.Media, false, "/Install");
                 Assert.Equal(1, Environment.ExitCode);

@@ -87,7 +87,11 @@ namespace PortfolioDataManager
 
         public static string[] InstallerFiles = { "TelvoDor.exe", "TELBELORDataManager_Elevate.exe",
                                                  "DataInstall.exe", "DataInstallCmd.exe", 
-                                                 "7z.dll", "TaldaRio.dll", @"TELBELOR_7ZipClient.dll" };
+                                                 "7z.dll", "TaldaRio.dll", @"TELBELOR_7ZipClient.dll",
+                                                 // what this build loads beside them: the resource reader and its
+                                                 // dependencies, the configs and the kernel32 stand-in they map
+                                                 "System.Resources.Extensions.dll", "System.Memory.dll", "System.Runtime.CompilerServices.Unsafe.dll",
+                                                 "DataInstall.exe.config", "DataInstallCmd.exe.config", "TaldaRio.dll.config", "libWow64FsRedirection.so" };
         public static string RootProgram = "DataInstall.exe";
         // Install tree selections: entries joined by entrydelimiter, each "product" or
         // "product" + nodedelimiter + "set".

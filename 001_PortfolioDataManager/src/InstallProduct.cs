@@ -72,8 +72,9 @@ namespace PortfolioDataManager
                 foreach (string strFile in m_listDataFiles)
                 {
                     string strSource = Path.Combine(strLastDir, strFile);
-                    if (progress != null)
-                        progress.SetText("Copying " + strFile, true);
+                    // SetText is true once the user has canceled: stop before the next file.
+                    if (progress != null && progress.SetText("Copying " + strFile, true))
+                        throw new Exception("User Canceled");
 
                     if (string.Equals(Path.GetExtension(strFile), ".7z", StringComparison.OrdinalIgnoreCase))
                     {

@@ -127,8 +127,8 @@ namespace PortfolioDataManager.Products
             log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(strRegKeyPath, strInstallDir));
 
             // Default shared folder is a sibling of the install folder, e.g. "C:\Data\CASS" gives
-            // "C:\Data\Shared"; a path with no backslash makes Substring throw.
-            string defaultSharedDir = strDestPath.Substring(0, strDestPath.LastIndexOf("\\")) + @"\Shared";
+            // "C:\Data\Shared"; a path with no separator makes Substring throw.
+            string defaultSharedDir = strDestPath.Substring(0, strDestPath.LastIndexOf(Path.DirectorySeparatorChar)) + @"\Shared";
             // An existing SharedDir is kept so every install shares the first location chosen.
             string strSharedDir = key.GetValue("SharedDir", defaultSharedDir).ToString();
             key.SetValue("SharedDir", strSharedDir);
@@ -188,7 +188,7 @@ namespace PortfolioDataManager.Products
 
             // Same shared-folder rule as the registry path, but the count and location live in
             // CASS.ini.
-            string defaultSharedDir = strDestPath.Substring(0, strDestPath.LastIndexOf("\\")) + @"\Shared";
+            string defaultSharedDir = strDestPath.Substring(0, strDestPath.LastIndexOf(Path.DirectorySeparatorChar)) + @"\Shared";
             string strSharedDir = iniFile.Get("Settings", "SharedDir", defaultSharedDir);
             iniFile.Write("Settings", "SharedDir", strSharedDir);
 

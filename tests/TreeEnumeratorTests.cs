@@ -125,7 +125,7 @@ namespace Tests
             string strFile = Path.Combine(NewFolder(), "tree.xml");
             File.WriteAllText(strFile,
                 "<tree>\n" +
-                "  <g n=\"Streets\">\n" +
+                "  <g n=\"Streets\" k=\"S\">\n" +
                 "    <d n=\"Streets 2020\" k=\"S20\"><d n=\"East\" k=\"S20E\"/><d n=\"West\" k=\"S20W\"/></d>\n" +
                 "    <d n=\"Streets 2021\" k=\"S21\" l=\"false\"/>\n" +
                 "  </g>\n" +
@@ -135,9 +135,11 @@ namespace Tests
                 new[] { "Streets", "Streets 2020", "East" }, new[] { "Parcels" });
             Assert.Equal(new[] { "Streets/Streets 2020/East", "Parcels" }, Checked(restored));
 
-            // An unlicensed set can't be ticked, by hand or from a saved value.
+            // An unlicensed set can't be ticked, by hand, through its parent or from a saved value.
             Node(restored, "Streets", "Streets 2021").Checked = true;
             Assert.Equal("S20E\r\nP", restored.GetSelection());
+            Node(restored, "Streets").Checked = true;
+            Assert.Equal("S20\r\nP", restored.GetSelection());
             int nFound, nNotFound;
             restored.SetSelection(new TreeEnumeratorXml(strFile).TranslateSelectedValueToTreeNode("S21\r\nS20"), out nFound, out nNotFound);
             Assert.Equal("S20", restored.GetSelection());

@@ -8,7 +8,8 @@ namespace TaldaRio.TreeEnumerator
     /// <summary>
     /// Check-box tree over any ITreeEnumerator. Children are fetched from the enumerator the first
     /// time a node expands. Only selectable, licensed nodes can be checked; checking a node checks
-    /// its children, and a checked node stands for all of them in the selection.
+    /// its children, and a checked node stands for all of them in the selection (for its checked
+    /// descendants when an unlicensed node lies below it).
     /// </summary>
     public class TreeEnumeratorGUI : UserControl
     {
@@ -118,15 +119,38 @@ namespace TaldaRio.TreeEnumerator
                 {
                     continue;
                 }
-                if (node.Checked)
+                if (node.Checked && !HasUnlicensedBelow(ten))
                 {
                     aTreeNodeIds.Add(ten.TreeNodeId);
                 }
                 else
                 {
+                    if (node.Checked)
+                    {
+                        LoadChildren(node);
+                    }
                     GetCheckedIds(node.Nodes, aTreeNodeIds);
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether a node below this one is unlicensed; a checked node then stands for its checked
+        /// descendants only.
+        /// </summary>
+        private bool HasUnlicensedBelow(ITreeEnumerator_Node parent)
+        {
+            if (parent.HasChildren)
+            {
+                foreach (ITreeEnumerator_Node ten in m_treeEnumerator.GetChildren(parent.TreeNodeId))
+                {
+                    if (!ten.IsLicensed || HasUnlicensedBelow(ten))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary>

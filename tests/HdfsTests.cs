@@ -100,7 +100,14 @@ namespace Tests
             Assert.Equal(strOther + "|/beta/inner.csv", call.m_strResult);
             Assert.True(call.BuildQueryChangedConnection());
 
-            call = BrowseHdfs(53, strRoot, "", (form, picker) => form.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick());
+            // Connect, OK and Cancel lie inside the window.
+            bool bButtonsInside = false;
+            call = BrowseHdfs(53, strRoot, "", (form, picker) =>
+            {
+                bButtonsInside = form.Controls.OfType<Button>().All(b => form.ClientRectangle.Contains(b.Bounds));
+                form.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+            });
+            Assert.True(bButtonsInside);
             Assert.Equal("", call.m_strResult);
             Assert.False(call.BuildQueryChangedConnection());
         }

@@ -33,6 +33,8 @@ namespace TaldaRio.Hdfs
 			m_buttonOK = new Button();
 			m_buttonCancel = new Button();
 
+			// Set before the anchored controls are added, so they keep their places in it.
+			ClientSize = new Size(420, 427);
 			m_labelConnection.SetBounds(12, 15, 70, 20);
 			m_labelConnection.Text = "Connection:";
 			m_textConnection.Name = "textBox_Connection";
@@ -57,7 +59,6 @@ namespace TaldaRio.Hdfs
 			Controls.AddRange(new Control[] { m_labelConnection, m_textConnection, m_buttonConnect, m_treePicker, m_buttonOK, m_buttonCancel });
 			AcceptButton = m_buttonOK;
 			CancelButton = m_buttonCancel;
-			ClientSize = new Size(420, 427);
 			MinimumSize = new Size(300, 250);
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;

@@ -53,6 +53,8 @@ namespace TaldaRioExample
             // Formula control: fields under categories, then the expression the user edits.
             m_formula.SetBounds(310, 190, 570, 420);
             m_formula.SetRegFolder("Software\\TaldaRioExample");
+            // Reset after SetRegFolder loads the saved and recent expressions.
+            m_formula.Reset();
             m_formula.AddField("Fields", "Population", CreateFormulaControl.TFormulaVarType.FVT_DOUBLE);
             m_formula.AddField("Fields", "Name", CreateFormulaControl.TFormulaVarType.FVT_STRING);
             m_formula.ExpandVariableTree();

@@ -93,7 +93,7 @@ namespace TaldaRio {
         /// <param name="qb">The QueryBuilder object that caused the error.</param>
         public static void WriteErrorLog(Exception ex, QueryBuilder qb) {
             try {
-                var ErrorLogLocation = Path.Combine(Environment.GetEnvironmentVariable("ProgramData"), @"Dalladex\ErrorLogs\DalladexGUI\");
+                var ErrorLogLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Dalladex\ErrorLogs\DalladexGUI\");
                 Directory.CreateDirectory(ErrorLogLocation);
 
                 // The Ticks value in the name keeps each log in its own file, unless two are

@@ -458,14 +458,17 @@ namespace Tests
         [Fact]
         public void CallConnection32_HelperTestsA32BitConnection()
         {
+            // A temp folder with a space, as under a Windows user's profile.
+            string strTempPath = Path.Combine(m_strTempPath, "First Last") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(strTempPath);
             string strError = "";
             bool bWrongPassword = true;
             bool bRight = false;
             List<string> messages = Drive(() =>
             {
-                bWrongPassword = new TestDatabaseConnections("32bit:" + OdbcConnection("wrong"), 23, m_strTempPath).TestConnection(ref strError);
+                bWrongPassword = new TestDatabaseConnections("32bit:" + OdbcConnection("wrong"), 23, strTempPath).TestConnection(ref strError);
                 string strNoError = "";
-                bRight = new TestDatabaseConnections("32bit:" + OdbcConnection(), 23, m_strTempPath).TestConnection(ref strNoError);
+                bRight = new TestDatabaseConnections("32bit:" + OdbcConnection(), 23, strTempPath).TestConnection(ref strNoError);
                 Assert.Equal("", strNoError);
             });
             Assert.Empty(messages);

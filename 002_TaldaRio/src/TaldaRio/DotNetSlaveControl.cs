@@ -443,7 +443,8 @@ namespace TaldaRio {
           }
         }
         
-        this.m_strMyArgs += " /LOG=" + this.m_strLogFile;
+        // Quoted: the temp folder may hold spaces.
+        this.m_strMyArgs += " /LOG=\"" + this.m_strLogFile + "\"";
 
         this.m_strMyArgs += " /PTX=" + pt.X.ToString();
         this.m_strMyArgs += " /PTY=" + pt.Y.ToString();

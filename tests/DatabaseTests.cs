@@ -267,14 +267,18 @@ namespace Tests
                 RichTextBox text = Field<RichTextBox>(bq, "richTextBox_SQL");
                 text.Text = "SELECT nope FROM customers";
                 Click(bq, "buttonTest");
+                // Test reads the statement's description only: it runs nothing.
+                text.Text = "DELETE FROM customers WHERE id = 3";
+                Click(bq, "buttonTest");
                 text.Text = "SELECT name FROM customers WHERE city = 'Leeds'";
                 Click(bq, "buttonTest");
                 Click(bq, "button_OK");
             }));
-            Assert.Equal(2, messages.Count);
+            Assert.Equal(3, messages.Count);
             Assert.StartsWith("Test Query Error: ", messages[0]);
             Assert.Contains("column \"nope\" does not exist", messages[0]);
             Assert.StartsWith("Test Query Success: ", messages[1]);
+            Assert.Equal(1, new DataWrapC(OdbcConnection() + "|SELECT id FROM customers WHERE id = 3", "", 23).GetNumRecords());
             Assert.Equal("SELECT name FROM customers WHERE city = 'Leeds'", call.m_strQuery);
         }
 
@@ -300,6 +304,8 @@ namespace Tests
                 Click(bq, "button_OK");
             }));
             Assert.Equal("EXEC public.add_customer 4, 'Di', 'Leeds'", call.m_strQuery);
+            // The database takes it (as CALL); described only, so nothing is added.
+            new DataWrapC(OdbcConnection() + "|" + call.m_strQuery, "<FormatSpecificOptions><MetadataOnly>true</MetadataOnly></FormatSpecificOptions>", 23);
         }
 
         [Fact]
@@ -396,6 +402,8 @@ namespace Tests
                     SelectTable(bq, "public.customers");
                     Click(bq, "button_OK");
                 }));
+                // What the dialog gives opens through the alias.
+                Assert.Equal("name", new DataWrapC(call.m_strResult, "", 23).GetFieldInfo(1).strFieldName);
             }
             finally
             {
@@ -466,7 +474,8 @@ namespace Tests
             bool bRight = false;
             List<string> messages = Drive(() =>
             {
-                bWrongPassword = new TestDatabaseConnections("32bit:" + OdbcConnection("wrong"), 23, strTempPath).TestConnection(ref strError);
+                // Without the optional "odbc:" prefix.
+                bWrongPassword = new TestDatabaseConnections("32bit:" + OdbcConnection("wrong").Substring(5), 23, strTempPath).TestConnection(ref strError);
                 string strNoError = "";
                 bRight = new TestDatabaseConnections("32bit:" + OdbcConnection(), 23, strTempPath).TestConnection(ref strNoError);
                 Assert.Equal("", strNoError);

@@ -152,13 +152,21 @@ namespace TaldaRio
         private void ReadQuery(string strConnection, string strQuery, bool bMetadataOnly)
         {
             strQuery = strQuery.Trim();
+            // The query builder's "EXEC name args" is sent as the standard "CALL name(args)".
+            if (strQuery.StartsWith("EXEC ", StringComparison.OrdinalIgnoreCase))
+            {
+                string strCall = strQuery.Substring(5).Trim();
+                int nSpace = strCall.IndexOfAny(new char[] { ' ', '\t', '\r', '\n' });
+                strQuery = nSpace < 0 ? "CALL " + strCall + "()" : "CALL " + strCall.Substring(0, nSpace) + "(" + strCall.Substring(nSpace + 1).Trim() + ")";
+            }
             if (strQuery.IndexOfAny(new char[] { ' ', '\t', '\r', '\n' }) < 0)
                 strQuery = "SELECT * FROM " + strQuery;
             using (OdbcConnection conn = new OdbcConnection(strConnection))
             {
                 conn.Open();
+                // Metadata only: the statement is described, not run.
                 using (OdbcCommand cmd = new OdbcCommand(strQuery, conn))
-                using (OdbcDataReader reader = cmd.ExecuteReader())
+                using (OdbcDataReader reader = cmd.ExecuteReader(bMetadataOnly ? CommandBehavior.SchemaOnly : CommandBehavior.Default))
                 {
                     DataTable schema = reader.GetSchemaTable();
                     for (int i = 0; i < reader.FieldCount; i++)
@@ -404,9 +412,10 @@ namespace TaldaRio
         }
 
         /// <summary>
-        /// The format number of a connection: its prefix ("odbc:" 23, "oci:" 17, ...), else a file's
-        /// extension (.mdb 1, .accdb 24, .xls 8, .xlsx 50); -1 for anything else, such as delimited
-        /// text. bRead: every format here is only read, so it changes nothing.
+        /// The format number of a connection: its prefix ("odbc:" 23, "oci:" 17, ...), else 23 for
+        /// an ODBC connection string without one (Driver= or DSN=), else a file's extension (.mdb 1,
+        /// .accdb 24, .xls 8, .xlsx 50); -1 for anything else, such as delimited text. bRead: every
+        /// format here is only read, so it changes nothing.
         /// </summary>
         public static int DWC_GetFileFormat2(string strConnection, bool bRead)
         {
@@ -419,6 +428,8 @@ namespace TaldaRio
             }
             int nBar = strConnection.IndexOf('|');
             string strFile = nBar > 0 ? strConnection.Substring(0, nBar) : strConnection;
+            if (strFile.IndexOf("Driver=", StringComparison.OrdinalIgnoreCase) >= 0 || strFile.IndexOf("DSN=", StringComparison.OrdinalIgnoreCase) >= 0)
+                return DWDB_ODBC;
             string[] extensions = { ".mdb", ".accdb", ".xls", ".xlsx" };
             int[] fileFormats = { DWDB_ACCESS, 24, DWDB_EXCEL97, DWDB_XLSX };
             for (int i = 0; i < extensions.Length; i++)
@@ -441,10 +452,13 @@ namespace TaldaRio
         }
 
         /// <summary>
-        /// The ODBC connection string without its optional "odbc:" prefix.
+        /// The ODBC connection string without its optional "odbc:" prefix; an "aka:" alias is
+        /// translated first.
         /// </summary>
         private static string OdbcConnectionString(string strConnection)
         {
+            if (strConnection.StartsWith("aka:", StringComparison.OrdinalIgnoreCase) && TELBELOR_TranslateAlias(strConnection) != "")
+                strConnection = TELBELOR_TranslateAlias(strConnection);
             return strConnection.StartsWith("odbc:", StringComparison.OrdinalIgnoreCase) ? strConnection.Substring(5) : strConnection;
         }
 

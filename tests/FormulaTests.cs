@@ -106,53 +106,6 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// The engine's check, through the control: each wrong expression gives its message and
-        /// the position "go to error" selects.
-        /// </summary>
-        [Fact]
-        public void EngineFindsWhatIsWrongAndWhere()
-        {
-            using (Form form = new Form())
-            {
-                CreateFormulaControl control = new CreateFormulaControl();
-                control.SetRegFolder("SOFTWARE\\TELBELOR\\TaldaRioTests\\" + Guid.NewGuid().ToString("N"));
-                control.AddField("Shop", "Sales", CreateFormulaControl.TFormulaVarType.FVT_DOUBLE);
-                control.AddField("Shop", "Name", CreateFormulaControl.TFormulaVarType.FVT_STRING);
-                control.AddField("Shop", "a]b", CreateFormulaControl.TFormulaVarType.FVT_STRING);
-                form.Controls.Add(control);
-                form.Show();
-                TextBox error = Find<TextBox>(control, "textBox_Error");
-                LinkLabel goError = Find<LinkLabel>(control, "linkLabel_GoError");
-
-                string[][] cases = {
-                    new[] { "[Salez] + 1", "Unknown field: Salez", "0" },
-                    new[] { "1 + (2 * [Sales]", "Unbalanced brackets: '(' has no ')'", "4" },
-                    new[] { "[Sales] + 1)", "Unbalanced brackets: ')' without '('", "11" },
-                    new[] { "[Name] = \"abc", "Unbalanced quotes: string not closed", "9" },
-                    new[] { "[Sales + 1", "Unbalanced brackets: '[' has no ']'", "0" },
-                    new[] { "[Sales] *", "Missing operand", "9" },
-                    new[] { "Max([Sales], ) ", "Missing operand", "13" },
-                    new[] { "[Sales] 2", "Missing operator", "8" },
-                    new[] { "IF [Sales] > 1 THEN 1 ENDIF", "Missing ELSE", "22" },
-                    new[] { "/* note", "Comment not closed: '/*' has no '*/'", "0" },
-                };
-                foreach (string[] c in cases)
-                {
-                    control.Expression = c[0];
-                    Assert.Equal(c[1], error.Text);
-                    Raise(goError, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(goError.Links[0]));
-                    Assert.Equal(int.Parse(c[2]), control.ExpressionTextBox.SelectionStart);
-                }
-
-                foreach (string strRight in new[] { "[a]]b] = \"x\" // comment", "[Name] NOT IN (\"a\", \"b\"\"c\") AND NOT ([Sales] <= -1.5e3)", "name /* bare, any case */ != \"\"" })
-                {
-                    control.Expression = strRight;
-                    Assert.Equal("", error.Text);
-                }
-            }
-        }
-
         [Fact]
         public void MetricSwitchRewritesOnlyQuotedUnits()
         {

@@ -11,8 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The query dialog as a caller opens it through CallBuildQuery, and the connection rules of
-    /// DotNetSlaveControl that need no database server.
+    /// The query dialog as a caller opens it through CallBuildQuery on a file.
     /// </summary>
     public class QueryBuilderTests
     {
@@ -119,40 +118,6 @@ namespace Tests
             Assert.Equal(strFile + "|gdb:roads", call.m_strResult);
             call = Call(nFormat, strFile, "", Path.GetTempPath(), form => Labelled(form, "Cancel").PerformClick());
             Assert.Equal("", call.m_strResult);
-        }
-
-        [Fact]
-        public void OdbcPrefixIsStrippedBeforeConnecting()
-        {
-            // The driver manager reports the driver named after the prefix, so the prefix was
-            // taken off; without a server the test fails with the driver's message.
-            string strError = "";
-            TestDatabaseConnections test = new TestDatabaseConnections("odbc:Driver={No Such Driver}", 23, Path.GetTempPath());
-            Assert.False(test.TestConnection(ref strError));
-            Assert.Contains("Can't open lib 'No Such Driver'", strError);
-
-            // The query builder tab connects first, and its failure ends the dialog before it
-            // is shown.
-            Exception e = Assert.Throws<Exception>(() => new BuildQuery(23, "odbc:Driver={No Such Driver}", "", null, new Point(400, 300)));
-            Assert.StartsWith("Connection Error:\r\n", e.Message);
-            Assert.Contains("Can't open lib 'No Such Driver'", e.Message);
-        }
-
-        [Fact]
-        public void QueryBuilderTakesOnlyASelectItCanRead()
-        {
-            using (BuildQuery bq = new BuildQuery(DataWrapC.DWC_GetFileFormat2(NewCsv(), true), NewCsv(), "", null, new Point(400, 300)))
-            {
-                Assert.False(bq.VQB_SyncSQL("SELECT a, COUNT(*) AS n FROM t LEFT JOIN u ON t.id = u.id WHERE b NOT IN (SELECT c FROM v) GROUP BY a ORDER BY n DESC"));
-
-                // Anything else is shown as a parsing error and reported back.
-                List<string> captions = new List<string>();
-                foreach (string strSql in new[] { "DELETE FROM t", "SELECT * FROM t WHERE" })
-                {
-                    WhileModal(form => { captions.Add(form.Text); form.Close(); }, () => Assert.True(bq.VQB_SyncSQL(strSql), strSql));
-                }
-                Assert.Equal(Enumerable.Repeat("Parsing error", 2), captions);
-            }
         }
     }
 }

@@ -59,7 +59,8 @@ namespace Tests
             List<string> listFiles = new List<string>();
             RecordingProgress progress = new RecordingProgress();
 
-            Un7Zip.DoUn7Zip(strDest, str7z, listFiles, progress);
+            // The archive as a product ini written on Windows names it.
+            Un7Zip.DoUn7Zip(strDest, strFolder + "\\data.7z", listFiles, progress);
 
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(strDest, "a.txt")));
             Assert.Equal(100000, new FileInfo(Path.Combine(strDest, "sub", "b.txt")).Length);

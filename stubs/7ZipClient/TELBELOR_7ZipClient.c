@@ -2,7 +2,8 @@
  * Stand-in for TELBELOR_7ZipClient.Dll, the suite's native 7-Zip client that
  * TaldaRio._7ZipClient._7ZipClientAPI calls (Extract7zFile, Enumerate7zFile).
  * Written over libarchive. Strings cross as UTF-16 (CharSet.Unicode); wchar_t is
- * 4 bytes under Mono here, so they are handled as uint16_t and converted to UTF-8.
+ * 4 bytes under Mono here, so they are handled as uint16_t and converted to UTF-8
+ * (stubs/Utf16.h); paths may be written with Windows' backslashes.
  * Returns non-zero on success; on failure returns 0 and writes the message into
  * pError (a StringBuilder(256): at most 255 characters and a NUL).
  */
@@ -14,77 +15,22 @@
 #include <string.h>
 #include <sys/stat.h>
 #include <errno.h>
+#include "../Utf16.h"
 
 typedef int (*CallbackProgress)(void *userData, double dPercentProgress);
 typedef int (*CallbackCurrentFile)(void *userData, const uint16_t *pFile);
 
 #define ERROR_CHARS 255
 
-/* UTF-16 to a malloc'd UTF-8 string. */
-static char *Utf16ToUtf8(const uint16_t *pText)
+/* A path as a malloc'd UTF-8 string, Windows' backslashes turned into '/'. */
+static char *PathToUtf8(const uint16_t *pPath)
 {
-	size_t nLen = 0;
-	while (pText[nLen])
-		nLen++;
-	char *pOut = malloc(nLen * 3 + 1);
-	char *p = pOut;
-	for (size_t i = 0; i < nLen; i++) {
-		uint32_t c = pText[i];
-		if (c >= 0xD800 && c < 0xDC00 && pText[i + 1] >= 0xDC00 && pText[i + 1] < 0xE000) {
-			c = 0x10000 + ((c - 0xD800) << 10) + (pText[i + 1] - 0xDC00);
-			i++;
-		}
-		if (c < 0x80) {
-			*p++ = (char)c;
-		} else if (c < 0x800) {
-			*p++ = (char)(0xC0 | (c >> 6));
-			*p++ = (char)(0x80 | (c & 0x3F));
-		} else if (c < 0x10000) {
-			*p++ = (char)(0xE0 | (c >> 12));
-			*p++ = (char)(0x80 | ((c >> 6) & 0x3F));
-			*p++ = (char)(0x80 | (c & 0x3F));
-		} else {
-			*p++ = (char)(0xF0 | (c >> 18));
-			*p++ = (char)(0x80 | ((c >> 12) & 0x3F));
-			*p++ = (char)(0x80 | ((c >> 6) & 0x3F));
-			*p++ = (char)(0x80 | (c & 0x3F));
-		}
+	char *pOut = Utf16To8(pPath);
+	for (char *p = pOut; *p; p++) {
+		if (*p == '\\')
+			*p = '/';
 	}
-	*p = 0;
 	return pOut;
-}
-
-/* UTF-8 to UTF-16, writing at most nMax units and a NUL into pOut. */
-static void Utf8ToUtf16(const char *pText, uint16_t *pOut, size_t nMax)
-{
-	const unsigned char *p = (const unsigned char *)pText;
-	size_t n = 0;
-	while (*p && n < nMax) {
-		uint32_t c = *p++;
-		int nMore = 0;
-		if (c >= 0xF0) {
-			c &= 0x07;
-			nMore = 3;
-		} else if (c >= 0xE0) {
-			c &= 0x0F;
-			nMore = 2;
-		} else if (c >= 0xC0) {
-			c &= 0x1F;
-			nMore = 1;
-		}
-		for (; nMore > 0 && (*p & 0xC0) == 0x80; nMore--)
-			c = (c << 6) | (*p++ & 0x3F);
-		if (c >= 0x10000) {
-			if (n + 2 > nMax)
-				break;
-			c -= 0x10000;
-			pOut[n++] = (uint16_t)(0xD800 + (c >> 10));
-			pOut[n++] = (uint16_t)(0xDC00 + (c & 0x3FF));
-		} else {
-			pOut[n++] = (uint16_t)c;
-		}
-	}
-	pOut[n] = 0;
 }
 
 static void SetError(uint16_t *pError, const char *pMessage, const char *pDetail)
@@ -96,16 +42,20 @@ static void SetError(uint16_t *pError, const char *pMessage, const char *pDetail
 		snprintf(buffer, sizeof buffer, "%s: %s", pMessage, pDetail);
 	else
 		snprintf(buffer, sizeof buffer, "%s", pMessage);
-	Utf8ToUtf16(buffer, pError, ERROR_CHARS);
+	wchar16 *pWide = Utf8To16(buffer);
+	size_t n = Length16(pWide);
+	if (n > ERROR_CHARS)
+		n = ERROR_CHARS;
+	memcpy(pError, pWide, n * sizeof(wchar16));
+	pError[n] = 0;
+	free(pWide);
 }
 
 static void ReportFile(CallbackCurrentFile pCallbackCurrentFile, void *userData, const char *pPath)
 {
 	if (pCallbackCurrentFile == NULL)
 		return;
-	size_t nLen = strlen(pPath);
-	uint16_t *pWide = malloc((nLen + 1) * sizeof(uint16_t));
-	Utf8ToUtf16(pPath, pWide, nLen);
+	wchar16 *pWide = Utf8To16(pPath);
 	pCallbackCurrentFile(userData, pWide);
 	free(pWide);
 }
@@ -141,8 +91,8 @@ int Extract7zFile(const uint16_t *strDestFolder, const uint16_t *str7zFile,
 		CallbackProgress pCallbackProgress, CallbackCurrentFile pCallbackCurrentFile,
 		void *bitbucket2, uint16_t *pError)
 {
-	char *pDest = Utf16ToUtf8(strDestFolder);
-	char *p7zFile = Utf16ToUtf8(str7zFile);
+	char *pDest = PathToUtf8(strDestFolder);
+	char *p7zFile = PathToUtf8(str7zFile);
 	struct archive *a = NULL, *disk = NULL;
 	struct archive_entry *entry;
 	int64_t nTotal = 0, nDone = 0;
@@ -227,7 +177,7 @@ done:
 int Enumerate7zFile(const uint16_t *str7zFile, CallbackCurrentFile pCallbackCurrentFile,
 		void *bitbucket2, uint16_t *pError)
 {
-	char *p7zFile = Utf16ToUtf8(str7zFile);
+	char *p7zFile = PathToUtf8(str7zFile);
 	struct archive *a;
 	struct archive_entry *entry;
 	int bOk = 0, nResult;

@@ -457,8 +457,9 @@ namespace TaldaRio
         /// </summary>
         private static string OdbcConnectionString(string strConnection)
         {
-            if (strConnection.StartsWith("aka:", StringComparison.OrdinalIgnoreCase) && TELBELOR_TranslateAlias(strConnection) != "")
-                strConnection = TELBELOR_TranslateAlias(strConnection);
+            string strTranslated = strConnection.StartsWith("aka:", StringComparison.OrdinalIgnoreCase) ? TELBELOR_TranslateAlias(strConnection) : "";
+            if (strTranslated != "")
+                strConnection = strTranslated;
             return strConnection.StartsWith("odbc:", StringComparison.OrdinalIgnoreCase) ? strConnection.Substring(5) : strConnection;
         }
 

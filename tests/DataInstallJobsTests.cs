@@ -345,19 +345,21 @@ namespace Tests
                     next.PerformClick();
                     DataInstallSandbox.Find<Button>(main, "button_All").PerformClick();
                     string strConfirm = null, strError = null;
-                    using (DataInstallSandbox.OnDialog(main, (dialog, texts) =>
+                    DialogResult answer = DialogResult.No;
+                    Action<Form, string> handler = (dialog, texts) =>
                     {
                         if (dialog is ConfirmMessageBox)
                         {
                             strConfirm = texts;
-                            dialog.DialogResult = DialogResult.No;
+                            dialog.DialogResult = answer;
                         }
                         else
                         {
                             strError = texts;
                             dialog.Close();
                         }
-                    }))
+                    };
+                    using (DataInstallSandbox.OnDialog(main, handler))
                     {
                         next.PerformClick();
                         DataInstallSandbox.Pump(() => strError != null);
@@ -370,6 +372,21 @@ namespace Tests
                     // preselection again (none without sets to install).
                     Assert.Single(box.UndoPointers());
                     Assert.Equal("&Finish", next.Text);
+                    DataInstallSandbox.Find<Button>(main, "button_All").PerformClick();
+
+                    // A removal that fails (its folder gone) is reported; the set and the program stay.
+                    Directory.Move(box.Dest, box.Dest + ".moved");
+                    strError = null;
+                    answer = DialogResult.Yes;
+                    using (DataInstallSandbox.OnDialog(main, handler))
+                    {
+                        next.PerformClick();
+                        DataInstallSandbox.Pump(() => strError != null);
+                    }
+                    Assert.Contains("while uninstalling ZIP Centroids 2013", strError);
+                    Assert.Single(box.UndoPointers());
+                    Assert.True(File.Exists(box.ProgramLog));
+                    Directory.Move(box.Dest + ".moved", box.Dest);
                     DataInstallSandbox.Find<Button>(main, "button_All").PerformClick();
 
                     using (DataInstallSandbox.OnDialog(main, (dialog, texts) => dialog.DialogResult = DialogResult.Yes))

@@ -43,7 +43,7 @@ namespace PortfolioDataManager
             }
             foreach (IUninstall uni in listUninstalls)
             {
-                // Failures in single removals are ignored so the rest still run.
+                // A failed removal is reported at the end; the rest still run.
                 try
                 {
                     if (mainWin != null)
@@ -56,8 +56,9 @@ namespace PortfolioDataManager
                         uni.DoUninstall(null);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    strError = ex.Message + " while uninstalling " + uni.ToString();
                 }
             }
 
@@ -75,8 +76,9 @@ namespace PortfolioDataManager
                         uni.RemoveAddOnDataOnly(null);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    strError = ex.Message + " while removing " + uni.ToString();
                 }
             }
 
@@ -163,10 +165,10 @@ namespace PortfolioDataManager
             }
             if (mainWin != null)
             {
-                // When every listed product was removed and nothing was installed (or uninstall
-                // mode is on), the program itself is removed too.
+                // When every listed product was removed without error and nothing was installed
+                // (or uninstall mode is on), the program itself is removed too.
                 int nLeft = mainWin.m_wizardUninstall.NumUninstalls - listUninstalls.Count;
-                if (nLeft == 0)
+                if (nLeft == 0 && strError == null)
                 {
                     if (mainWin.bUninstall || listInstalls.Count == 0)
                     {

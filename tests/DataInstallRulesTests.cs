@@ -165,9 +165,11 @@ namespace Tests
         [Fact]
         public void InstallListsOnlySetsForTheInstalledVersionAndPreselectsAsMarked()
         {
-            using (DataInstallSandbox box = new DataInstallSandbox("CalgaryStreets2012.ini,false", "CalgaryStreets2013.ini", "ZipCentroids2013.ini"))
+            using (DataInstallSandbox box = new DataInstallSandbox("CalgaryStreets2012.ini,false", "CalgaryStreets2013.ini", "ZipCentroids2013.ini", "OldMaps.ini"))
             {
                 new IniFile(Path.Combine(box.Media, "ZipCentroids2013.ini")).Write("AlroVia", "MaximumCompatibleVersion", "9.5");
+                // Old-style map settings with a data set that has no description are not listed.
+                File.WriteAllText(Path.Combine(box.Media, "OldMaps.ini"), "[AlroVia]\nProduct=DalladexMap\n[Install]\nDataSet=MapA\nDescription=Map A\nDataSet1=MapB\n");
                 new IniFile(Path.Combine(box.Media, "CalgaryStreets2012.ini")).Write("AlroVia", "MinimumCompatibleVersion", "8.6");
                 Directory.SetCurrentDirectory(box.Media);
                 Constants.ReadIni(new string[0]);

@@ -159,10 +159,11 @@ namespace PortfolioDataManager
                             {
                                 try
                                 {
-                                    // CreateSubKey writes to HKLM and can fail without admin
-                                    // rights; the catch then leaves the defaults untouched.
-                                    RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts");
-                                    string strValue = key.GetValue("DataInstallerPath", "").ToString();
+                                    // Opened for reading, so no admin rights are needed; a
+                                    // missing key throws and the catch leaves the defaults untouched.
+                                    string strValue;
+                                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\TELBELOR\DataProducts"))
+                                        strValue = key.GetValue("DataInstallerPath", "").ToString();
 
                                     strFile = Path.Combine(strValue, IniFileName);
                                     if (!File.Exists(strFile))

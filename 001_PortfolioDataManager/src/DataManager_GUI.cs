@@ -26,9 +26,9 @@ namespace PortfolioDataManager {
                     // Opening SOFTWARE under HKLM for writing is used as the test for admin
                     // rights. A denied open either throws or returns null, and both count as not
                     // admin.
-                    Microsoft.Win32.RegistryKey key =
-                        Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
-                    bAdmin = (key != null); // if not NULL, assume we can write to LocalMachine => we are Administrator
+                    using (Microsoft.Win32.RegistryKey key =
+                        Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE", true))
+                        bAdmin = (key != null); // if not NULL, assume we can write to LocalMachine => we are Administrator
                 }
                 catch (Exception)
                 {

@@ -35,9 +35,9 @@ namespace PortfolioDataManager
 
             for (int i = 0; i < args.Length; i++)
             {
-                // Each argument overwrites the flag, so only the last argument decides uninstall
-                // mode; the match is exact and case-sensitive.
-                bUninstall = (args[i] == "/Uninstall");
+                // Any argument may ask for uninstall mode; the match is exact and case-sensitive.
+                if (args[i] == "/Uninstall")
+                    bUninstall = true;
             }
 
             m_wizardUninstall = new WizardUninstall(bUninstall, false, "all", "");

@@ -46,6 +46,7 @@ namespace PortfolioDataManager
                         if (key != null)
                         {
                             destPath = key.GetValue("DataInstallerPath", "").ToString();
+                            key.Close();
                         }
                     }
                 }
@@ -94,6 +95,7 @@ namespace PortfolioDataManager
                 {
                     RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts");
                     key.SetValue("DataInstallerPath", Constants.DefaultUninstallProgramDir);
+                    key.Close();
                     log.m_listRegLocalMachineKeys.Add("SOFTWARE\\TELBELOR\\DataProducts");
                 }
 
@@ -122,11 +124,13 @@ namespace PortfolioDataManager
                 key2.SetValue("URLUpdateInfo", Constants.CompanyURL);
                 key2.SetValue("Comments", Constants.Copyright);
                 key2.SetValue("InstallLocation", Constants.DefaultUninstallProgramDir);
+                key2.Close();
 
                 RegistryKey keycompat = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Compatibility Assistant\Persisted");
                 // Records the executable under the compatibility assistant's persisted list for
                 // the current user.
                 keycompat.SetValue(exeFullPath, 32);
+                keycompat.Close();
 
                 // The undo log is written last, so an exception earlier leaves no program log,
                 // only a message box.
@@ -171,6 +175,7 @@ namespace PortfolioDataManager
                     // swallows.
                     string destPath = key.GetValue("DataInstallerPath").ToString();
                     destPath += @"\TelbelorDataInstall_Program.log";
+                    key.Close();
                     UndoLog prevLog = UndoLog.Read(destPath);
                     prevLog.DoUninstall(progress);
                 }

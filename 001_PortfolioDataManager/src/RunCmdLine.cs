@@ -215,8 +215,19 @@ namespace PortfolioDataManager
 
                         string file = Path.GetFileName(m_strErrorLog);
                         string directory = Path.GetDirectoryName(m_strErrorLog);
-                        if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
-                            Directory.CreateDirectory(directory);
+                        try
+                        {
+                            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
+                                Directory.CreateDirectory(directory);
+                        }
+                        catch (Exception e)
+                        {
+                            // The log can't be written, so the error only sets the exit code.
+                            m_strErrorLog = "";
+                            bError = true;
+                            WriteToLog("CreateDirectory Error: " + e.Message, true);
+                            break;
+                        }
                     }
                 }
                 else if (arg.Equals("/PrepareNetwork", StringComparison.OrdinalIgnoreCase))

@@ -37,9 +37,9 @@ namespace PortfolioDataManager
 			}
 			else
 			{
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\TELBELOR\\DataProducts", false);
-				if (key != null)
-					strDataProductsPath = key.GetValue("DefaultInstallPath", strDataProductsPath).ToString();
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\TELBELOR\\DataProducts", false))
+					if (key != null)
+						strDataProductsPath = key.GetValue("DefaultInstallPath", strDataProductsPath).ToString();
 			}
 		
 			textBox_InstallDir.Text = strDataProductsPath;

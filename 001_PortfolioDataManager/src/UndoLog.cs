@@ -84,6 +84,7 @@ namespace PortfolioDataManager
                 {
                     Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE\\TELBELOR\\DataProducts\\Uninstall");
                     rk.DeleteValue(strLogFilePath);
+                    rk.Close();
                 }
                 catch (Exception)
                 {
@@ -170,12 +171,13 @@ namespace PortfolioDataManager
                                                 // A registered data set can also have a matching
                                                 // settings file under
                                                 // DataSets\<product>\<value>.ini. That file is added
-                                                // to the file list only if it exists now, so it is
-                                                // deleted with the rest. The path uses m_strProduct,
-                                                // so a Product line has to come before any
+                                                // to the file list only if it exists now and is not
+                                                // listed yet, so it is deleted with the rest. The
+                                                // path uses m_strProduct, so a Product line has to
+                                                // come before any
                                                 // RegLocalMachineValue line. Write keeps that order.
                                                 string strPublicDataSetPath = Path.Combine(Constants.DataProductsIniFolder, @"DataSets\" + m_strProduct + "\\" + strValue.Substring(iIndex1 + 1) + ".ini");
-                                                if (File.Exists(strPublicDataSetPath))
+                                                if (File.Exists(strPublicDataSetPath) && !m_listFiles.Contains(strPublicDataSetPath))
                                                     m_listFiles.Add(strPublicDataSetPath);
                                             }
                                         }
@@ -296,6 +298,7 @@ namespace PortfolioDataManager
                 {
                     Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE\\TELBELOR\\DataProducts\\Uninstall");
                     rk.SetValue(m_strLogFilePath, m_strDescription);
+                    rk.Close();
                 }
             }
         }
@@ -332,6 +335,7 @@ namespace PortfolioDataManager
                     {
                         rk.SetValue(astr[2], iUseCount.ToString());
                     }
+                    rk.Close();
                 }
                 else if (astr.Length == 4)
                 {
@@ -377,6 +381,7 @@ namespace PortfolioDataManager
 
                         rk.DeleteValue(astr[2]);
                     }
+                    rk.Close();
                 }
                 else if (astr.Length == 5)
                 {
@@ -443,6 +448,7 @@ namespace PortfolioDataManager
                     if (rk != null)
                     {
                         rk.DeleteValue(v.strValue);
+                        rk.Close();
                     }
                 }
                 catch (Exception)
@@ -515,6 +521,7 @@ namespace PortfolioDataManager
                 // install method.
                 Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\TELBELOR\\DataProducts\\Uninstall", true);
                 rk.DeleteValue(m_strLogFilePath);               
+                rk.Close();
             }
             catch (Exception)
             {

@@ -39,11 +39,11 @@ namespace PortfolioDataManager
         private void WizardFinish_VisibleChanged(object sender, System.EventArgs e)
         {
             // Checked again each time the page is shown, since the selection can change after
-            // construction. An empty selection overrides the constructor's text with the uninstall
-            // message. Nothing here ever switches it back.
-            if (this.Visible == true && m_wizardInstall != null && m_wizardInstall.m_ListSelectedNodes.Count == 0)
+            // construction. An empty selection shows the uninstall message, any other the install
+            // message.
+            if (this.Visible == true && m_wizardInstall != null)
             {
-                label_ConstantFinishMessage.Text = Constants.FinishUninstallMessage;
+                label_ConstantFinishMessage.Text = m_wizardInstall.m_ListSelectedNodes.Count == 0 ? Constants.FinishUninstallMessage : Constants.FinishMessage;
             }
         }
 

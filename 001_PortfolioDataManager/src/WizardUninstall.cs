@@ -102,6 +102,7 @@ namespace PortfolioDataManager {
                         // Each value name is an undo log path.
                         foreach (String keyName in rk.GetValueNames())
                             listUninstallIniFiles.Add(keyName);
+                        rk.Close();
                     }
                 }
             }
@@ -433,6 +434,7 @@ namespace PortfolioDataManager {
                             m_UninstallVintage.Add(new BaseVintage(u.m_strProduct, strBase, strDbSetBaseName, strVintage));
                         }
                     }
+                    rk.Close();
                 }
             }
         }

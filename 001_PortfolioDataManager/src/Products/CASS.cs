@@ -165,6 +165,7 @@ namespace PortfolioDataManager.Products
 
             key.SetValue("License", strLicense);
             log.m_listUnregisterAndDelDir.Add(strSharedDir + @"\License|" + strRegKeyPath + "|License|SharedCountx86");
+            key.Close();
         }
 
         protected override void DoProgramDataIniFileWrite(string strDestPath, string strLocalDestPath, UndoLog log, WizardProgress progress, bool restrictedUse)

@@ -59,6 +59,7 @@ namespace PortfolioDataManager.Products
             key.SetValue("DbSetBaseName", strInstallDS_BaseName);
             key.SetValue("DbSetBaseNameDesc", strInstallDS_BaseNameDesc);
             key.SetValue("DbSetVintage", strInstallDS_Vintage);
+            key.Close();
 
             // Only public data sets are listed under PublicDataSets; restricted installs leave
             // that list untouched.
@@ -66,6 +67,7 @@ namespace PortfolioDataManager.Products
             {
                 RegistryKey key2 = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Calgary");
                 key2.SetValue(strInstallDS, "");
+                key2.Close();
                 // Logs the single value plus both parent keys so removal can drop the value and
                 // then the keys; the shared parents are shared with other products.
                 log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Calgary", strInstallDS));

@@ -38,8 +38,9 @@ namespace PortfolioDataManager.Products
         public DalladexMap(IniFile iniFile, List<BaseVintage> m_InstallVintage)
             : base(iniFile)
         {
-            // The validation exceptions are caught right here, so a count mismatch or an empty
-            // list does not stop construction.
+            // Without an [Install] DataSet value the exception is caught right here and the
+            // sections are read below; in the old way a count mismatch or an empty list stops
+            // construction.
             try
             {
                 string strOldWay = iniFile.Get("Install", "DataSet");
@@ -60,7 +61,11 @@ namespace PortfolioDataManager.Products
                 if (listDataSets.Count == 0)
                     throw new Exception("There must be at least 1 dataset in the ini");
             }
-            catch { }
+            catch
+            {
+                if (oldWay)
+                    throw;
+            }
 
             if (!oldWay)
             {
@@ -151,6 +156,8 @@ namespace PortfolioDataManager.Products
                     log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\Dalladex\Maps\Desc", strDS));
                 }
 
+                key2.Close();
+                key.Close();
                 return;
             }
 
@@ -166,6 +173,7 @@ namespace PortfolioDataManager.Products
                 key2.SetValue("DbSetVintage", info.strInstallDS_Vintage);
                 key2.SetValue("DbSetCountryCode", info.strInstallDS_Country);
                 key2.SetValue("DbSetFileName", info.strInstallDS_FileName);
+                key2.Close();
 
                 if (!restrictedUse)
                 {
@@ -173,11 +181,13 @@ namespace PortfolioDataManager.Products
                     // are logged so they can be removed when they are empty.
                     RegistryKey keyPublic = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Maps");
                     keyPublic.SetValue(info.strInstallDS, "");
+                    keyPublic.Close();
                     log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Maps", info.strInstallDS));
                     log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Maps");
                     log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets");
                 }
             }
+            key.Close();
         }
 
         /// <summary>

@@ -56,6 +56,7 @@ namespace PortfolioDataManager.Products
             key.SetValue("DbSetVintage", strInstallDS_Vintage);
             key.SetValue("CountryCode", strInstallDS_Country);
             key.SetValue("CountryDesc", strInstallDS_CountryDesc);
+            key.Close();
 
             if (!restrictedUse)
             {
@@ -63,6 +64,7 @@ namespace PortfolioDataManager.Products
                 // so they can be removed once empty.
                 RegistryKey key2 = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\PortfolioExplorer");
                 key2.SetValue(strInstallDS, "");
+                key2.Close();
                 log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\PortfolioExplorer", strInstallDS));
                 log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\PortfolioExplorer");
                 log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets");

@@ -124,6 +124,8 @@ namespace PortfolioDataManager.Products
                 rk.SetValue("DbSetBaseNameDesc", dsregInfo.strInstallDS_BaseNameDesc);
                 rk.SetValue("DbSetVintage", dsregInfo.strInstallDS_Vintage);
                 rk.SetValue("DbSetCountryCode", dsregInfo.strInstallDS_Country);
+                rk.Close();
+                rkMaster.Close();
 
                 // A public data set is marked by an empty-string value named after the data set
                 // under the shared PublicDataSets key. Both parent keys are logged so that undo
@@ -132,6 +134,7 @@ namespace PortfolioDataManager.Products
                 {
                     rkDefault = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Guzzler");
                     rkDefault.SetValue(dsregInfo.strInstallDS, "");
+                    rkDefault.Close();
 
                     log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Guzzler", dsregInfo.strInstallDS));
                     log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Guzzler");

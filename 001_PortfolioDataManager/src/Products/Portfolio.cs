@@ -167,7 +167,7 @@ namespace PortfolioDataManager.Products
             }
             foreach (string file in listFilesDelete)
             {
-                dictFiles.Add(Path.GetFileName(file), true);
+                dictFiles[Path.GetFileName(file)] = true;
             }
 
             // A missing count converts to 0, so a first install just writes the new list.
@@ -217,7 +217,7 @@ namespace PortfolioDataManager.Products
             }
             foreach (string file in listFilesDelete)
             {
-                dictFiles.Add(Path.GetFileName(file), true);
+                dictFiles[Path.GetFileName(file)] = true;
             }
 
             int nCount = Convert.ToInt32(ini.Get(strSection, "Num" + strRoot, "0"));
@@ -328,12 +328,14 @@ namespace PortfolioDataManager.Products
             dir.Create();
 
             key.SetValue("WorkspaceDir", strPathTmp);
+            key.Close();
 
             RegistryKey keyCommon = Registry.LocalMachine.CreateSubKey(strSubKey + "\\Common");
             SetRegistryIfValid(keyCommon, "DemoKeysFile", strDestPath, Common_DemoKeys);
             SetRegistryIfValid(keyCommon, "BlockCentroidFile", strDestPath, Common_BlockCentroids);
             SetRegistryIfValid(keyCommon, "BlockCentroidFileSol", strDestPath, Common_BlockCentroidsSol);
             SetRegistryIfValid(keyCommon, "PolygonFile", strDestPath, Common_PolygonFile);
+            keyCommon.Close();
 
             RegistryKey keySol = Registry.LocalMachine.CreateSubKey(strSubKey + "\\Sol");
             SetRegistryIfValid(keySol, "ClusterFile", strDestPath, Solocast_ClusterFile);
@@ -346,6 +348,7 @@ namespace PortfolioDataManager.Products
             DealWithFolder(keySol, "LicenseDir", SolDirectories_LicenseDir, strDestPath, strLocalDestPath, log, progress);
             DealWithFolder(keySol, "ProfileDir", SolDirectories_ProfileDir, strDestPath, strLocalDestPath, log, progress);
             DealWithFolder(keySol, "ReportDir", SolDirectories_ReportDir, strDestPath, strLocalDestPath, log, progress);
+            keySol.Close();
             if (HasSolocast())
             {
                 // The value is logged and not the version key, because that key is shared with
@@ -381,6 +384,7 @@ namespace PortfolioDataManager.Products
                 log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(strRootVersion, "CurrentDBSet_All"));
                 keyVersion.SetValue("CurrentDBSet_All", strNameForLocals);
             }
+            keyAll.Close();
 
             if (!restrictedUse)
             {
@@ -388,6 +392,7 @@ namespace PortfolioDataManager.Products
                 // logged so they can be removed when nothing else is left in them.
                 RegistryKey keyDataProds = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Portfolio");
                 keyDataProds.SetValue(DBSet_Name, "");
+                keyDataProds.Close();
                 log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Portfolio", DBSet_Name));
                 log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets\Portfolio");
                 log.m_listRegLocalMachineKeys.Add(@"SOFTWARE\TELBELOR\DataProducts\PublicDataSets");
@@ -425,6 +430,7 @@ namespace PortfolioDataManager.Products
                     keyVersion.SetValue("SerialNumber", nVal);
                 }
             }
+            keyVersion.Close();
         }
 
         /// <summary>

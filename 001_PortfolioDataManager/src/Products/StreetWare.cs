@@ -37,6 +37,7 @@ namespace PortfolioDataManager.Products
 
             key.SetValue("InstallDir", strDestPath);
             key.SetValue("Description", m_strDescription);
+            key.Close();
         }
 
         /// <summary>

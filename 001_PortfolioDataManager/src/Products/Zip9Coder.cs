@@ -40,6 +40,7 @@ namespace PortfolioDataManager.Products
             log.m_listRegLocalMachineValues.Add(new UndoLog.RegistryValue(@"SOFTWARE\TELBELOR\ZIP9Coder\3.0", "InstallDir"));
             RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TELBELOR\ZIP9Coder\3.0");
             key.SetValue("InstallDir", strDestPath);
+            key.Close();
         }
 
         protected override void DoProgramDataIniFileWrite(string strDestPath, string strLocalDestPath, UndoLog log, WizardProgress progress, bool restrictedUse)

@@ -1,5 +1,7 @@
 using System;
+using System.Runtime.InteropServices;
 using TaldaRio.Dalladex.Web;
+using TaldaRio.NamedPipes;
 using Xunit;
 
 namespace Tests
@@ -43,6 +45,14 @@ namespace Tests
                 Assert.Equal("00000-00000-00000-00000-00000", strCode);
                 Assert.False(security.ValidateAuthorizationCode(strCode));
             }
+        }
+
+        [Fact]
+        public void PipeSecurityAttributesHaveTheNativeLayout()
+        {
+            // DWORD nLength, LPVOID lpSecurityDescriptor, BOOL bInheritHandle, naturally aligned.
+            Assert.Equal(IntPtr.Size, (int)Marshal.OffsetOf(typeof(SECURITY_ATTRIBUTES), "lpSecurityDescriptor"));
+            Assert.Equal(3 * IntPtr.Size, Marshal.SizeOf(typeof(SECURITY_ATTRIBUTES)));
         }
     }
 }

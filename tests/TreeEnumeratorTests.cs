@@ -199,6 +199,11 @@ namespace Tests
             Assert.Equal(1, ((TreeView)gui.Controls[0]).Nodes.Count);
             Assert.Equal("x.txt", Node(gui, "a").Nodes[0].Text);
             Assert.Equal(1, Node(gui, "a").Nodes.Count);
+
+            // Without full parentage, a filter on an empty folder opens the tree at that folder.
+            Directory.CreateDirectory(Path.Combine(strFolder, "e"));
+            gui = NewPicker(new TreeEnumerator_Filtered(new TreeEnumeratorDirectory(strFolder, "*.txt"), Path.Combine(strFolder, "e"), false));
+            Assert.Equal("e", ((TreeView)gui.Controls[0]).Nodes[0].Text);
         }
 
         [Fact]

@@ -109,8 +109,8 @@ void *ComposerOpen(const wchar16 *filename, const wchar16 *searchPath, const wch
 	return doc;
 }
 
-/* The data has neither length nor terminating zero: it is fed to the parser a byte at a time until
-   the root element has closed (or a zero byte or an error comes first). */
+/* The data has no length, only a terminating zero: it is fed to the parser a byte at a time until
+   the root element has closed (or the zero byte or an error comes first). */
 static xmlDocPtr ParseUnsized(const char *data)
 {
 	xmlParserCtxtPtr ctxt = xmlCreatePushParserCtxt(NULL, NULL, NULL, 0, NULL);

@@ -175,9 +175,9 @@ namespace TaldaRio
 
         static public System.IntPtr ComposerOpenDocumentFromMemory(string data, string searchPath, string appUrl)
         {
-            // The text is sent as UTF-8 bytes. There is no length and no terminating zero, so the
-            // engine has to find the end of the data itself.
-            byte[] buff = System.Text.Encoding.UTF8.GetBytes(data);
+            // The text is sent as UTF-8 bytes. There is no length, so a terminating zero marks the
+            // end of the data.
+            byte[] buff = System.Text.Encoding.UTF8.GetBytes(data + "\0");
             return ComposerOpenDocumentFromMemory_Raw(buff, searchPath, appUrl);
         }
 
@@ -191,7 +191,8 @@ namespace TaldaRio
 
         static public System.IntPtr ComposerOpenDocFromMemorySetSafe(string data, bool allowJavaScript)
         {
-            byte[] buff = System.Text.Encoding.UTF8.GetBytes(data);
+            // No length is passed, so a terminating zero marks the end of the data.
+            byte[] buff = System.Text.Encoding.UTF8.GetBytes(data + "\0");
             // The bool is marshalled as a single byte (I1), matching a one-byte native boolean
             // rather than the default four-byte BOOL.
             return ComposerOpenDocFromMemSetSafe_Raw(IntPtr.Zero, buff, allowJavaScript);

@@ -7,7 +7,7 @@ namespace TaldaRio.NamedPipes
     /// Managed copy of the Win32 security attributes passed to pipe creation; nLength must hold the
     /// marshalled size of this struct.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, Pack=4)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct SECURITY_ATTRIBUTES
     {
         public int nLength;

@@ -592,7 +592,9 @@ namespace TaldaRio.TreeEnumerator
                 return list;
             }
             ITreeEnumerator_Node ten = list[0];
-            if (ten.IsSelectable)
+            // A node with nothing below it after filtering (an empty folder, an error node) is
+            // where the walk stops.
+            if (ten.IsSelectable || !ten.HasChildren || !FilterList(m_theTree.GetChildren(ten.TreeNodeId)).Any())
             {
                 return list;
             }

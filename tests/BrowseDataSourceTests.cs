@@ -70,7 +70,7 @@ namespace Tests
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(source.ConstructTextInputClipboardXml(true, true, new bool[] { false, true, false }));
                 XmlElement config = (XmlElement)doc.SelectSingleNode("/DalladexDocument/Nodes/Node/Properties/Configuration");
-                Assert.Equal("4", ((XmlElement)config.SelectSingleNode("NumRows")).GetAttribute("value"));
+                Assert.Equal("3", ((XmlElement)config.SelectSingleNode("NumRows")).GetAttribute("value"));
                 Assert.Equal("City", ((XmlElement)config.SelectSingleNode("Fields/Field")).GetAttribute("name"));
                 Assert.Equal(3, config.SelectNodes("Data/r").Count);
                 Assert.Equal("Rome", config.SelectSingleNode("Data/r[3]/c").InnerText);

@@ -1043,7 +1043,7 @@ namespace TaldaRio
 			// Control
 			System.Xml.XmlElement propertiesElement = TelbelorNetXmlUtil.CreateElement("Properties", nodeElement);
 			System.Xml.XmlElement configurationElement = TelbelorNetXmlUtil.CreateElement("Configuration", propertiesElement);
-			TelbelorNetXmlUtil.SaveAsXml(configurationElement, "NumRows", NumRecords);
+			TelbelorNetXmlUtil.SaveAsXml(configurationElement, "NumRows", selectedRecordsOnly ? selection.Count() : NumRecords);
 			// Fields element
 			System.Xml.XmlElement fieldsElement = TelbelorNetXmlUtil.CreateElement("Fields", configurationElement);
 			for (int nc = 0; nc < NumColumns; nc++)

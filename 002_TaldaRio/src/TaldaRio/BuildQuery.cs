@@ -1117,6 +1117,7 @@ namespace TaldaRio
 			if (pDalladexRegKey_CU != null)
 			{
 				pDalladexRegKey_CU.SetValue("QueryBuilderDefault", strDefaultTabIs);
+				pDalladexRegKey_CU.Close();
 			}
 			m_strDefaultTabIs = strDefaultTabIs;
 		}
@@ -1211,18 +1212,20 @@ namespace TaldaRio
 				string filename = GetCacheFileName();
 				string tablecache = Path.Combine(cacheLocation, filename);
 												
-				StreamWriter file = new StreamWriter(tablecache);
-                for (int file_indx = 0; file_indx < fileList.Count; file_indx++)
-                {
-					// One table name per line, as ReadTableCache expects.
-					file.WriteLine(fileList[file_indx]);
+				using (StreamWriter file = new StreamWriter(tablecache))
+				{
+					for (int file_indx = 0; file_indx < fileList.Count; file_indx++)
+					{
+						// One table name per line, as ReadTableCache expects.
+						file.WriteLine(fileList[file_indx]);
+					}
 				}
-				file.Close();
 
 				RefreshLabel(tablecache);
 			}
-			catch
+			catch (Exception ex)
 			{
+				ShowError(ex);
 			}
 		}
 

@@ -711,6 +711,8 @@ namespace TaldaRio
                     // Data structure probably changed.  Just ignore it.
                 }
             }
+            if (settings != null)
+                settings.Close();
         }
 
         // Saves the recent and saved expressions
@@ -753,6 +755,7 @@ namespace TaldaRio
                     // SaveNum holds the count that LoadHistory uses to read back SaveName and
                     // SaveExp.
                     settings.SetValue("SaveNum", GetSavedTreeNode().Nodes.Count);
+                    settings.Close();
                 }
             }
         }

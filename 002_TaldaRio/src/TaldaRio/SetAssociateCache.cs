@@ -28,14 +28,14 @@ public class SetAssociateCache
   }
   public bool Present(object key)
   {
-    int hashVal = (Math.Abs(key.GetHashCode()) % m_nNumEntries);
+    int hashVal = Math.Abs(key.GetHashCode() % m_nNumEntries);
 	// Data stored as null counts as absent.
 	return (m_table[hashVal].Fetch(key) == null) ? false : true;
   }
 
   public object Fetch(object key)
   {
-    int hashVal = Math.Abs(key.GetHashCode()) % m_nNumEntries;
+    int hashVal = Math.Abs(key.GetHashCode() % m_nNumEntries);
 	return m_table[hashVal].Fetch(key);
   }
 
@@ -46,7 +46,7 @@ public class SetAssociateCache
   /// </summary>
   public void Enter(object key, object data)
   {
-    int hashVal = Math.Abs(key.GetHashCode()) % m_nNumEntries;
+    int hashVal = Math.Abs(key.GetHashCode() % m_nNumEntries);
     m_table[hashVal].Enter(key, data);
   }
 

@@ -108,8 +108,7 @@ namespace TaldaRio.Hdfs
 			
 			IntPtr pV = DWC_HdfsBrowserDirectoryList(hWebHdfs, FullName);
 			if (pV == IntPtr.Zero) {
-				// This throws before the close call below, so the browser handle opened above is
-				// not closed on this path.
+				DWC_HdfsBrowserClose(hWebHdfs);
 				throw new Exception("Could not connect to WebHDFS Server");
 			}
 			string strChildren = Marshal.PtrToStringUni(pV);

@@ -174,8 +174,8 @@ namespace PortfolioDataManager
                                                 // to the file list only if it exists now and is not
                                                 // listed yet, so it is deleted with the rest. The
                                                 // path uses m_strProduct, so a Product line has to
-                                                // come before any
-                                                // RegLocalMachineValue line. Write keeps that order.
+                                                // come before any RegLocalMachineValue line. Write
+                                                // keeps that order.
                                                 string strPublicDataSetPath = Path.Combine(Constants.DataProductsIniFolder, @"DataSets\" + m_strProduct + "\\" + strValue.Substring(iIndex1 + 1) + ".ini");
                                                 if (File.Exists(strPublicDataSetPath) && !m_listFiles.Contains(strPublicDataSetPath))
                                                     m_listFiles.Add(strPublicDataSetPath);

@@ -14,17 +14,17 @@ namespace PortfolioDataManager
         private Button button_Yes;
         private Button button_No;
 
-        private ConfirmMessageBox(string msg, string caption, string title)
+        private ConfirmMessageBox(string msg, string list, string title)
         {
             InitializeComponent();
             this.Text = title;
             label_Message.Text = msg;
-            textBox_List.Text = caption;
+            textBox_List.Text = list;
         }
 
-        public static DialogResult Show(IWin32Window owner, string msg, string caption, string title)
+        public static DialogResult Show(IWin32Window owner, string msg, string list, string title)
         {
-            using (ConfirmMessageBox box = new ConfirmMessageBox(msg, caption, title))
+            using (ConfirmMessageBox box = new ConfirmMessageBox(msg, list, title))
             {
                 return box.ShowDialog(owner);
             }

@@ -113,17 +113,17 @@ namespace PortfolioDataManager
 
             try
             {
-                bool bDo = false;
+                bool bUninstall = false;
                 // Any "/Uninstall" argument skips the settings file completely, so the defaults
                 // stay in effect and DataSets stays empty.
-                for (int i = 0; !bDo && i < args.Length; i++)
+                for (int i = 0; !bUninstall && i < args.Length; i++)
                 {
                     string arg = args[i];
                     if (arg.Equals("/Uninstall", StringComparison.OrdinalIgnoreCase))
-                        bDo = true;
+                        bUninstall = true;
                 }
 
-                if (bDo)
+                if (bUninstall)
                     return;
 
                 string assemblyFolder = Path.GetDirectoryName(Application.ExecutablePath);

@@ -49,11 +49,11 @@ namespace PortfolioDataManager {
                 {
                     // Any one of the three forms anywhere in the arguments, in any case, makes the
                     // run silent. The full argument list is still passed on.
-                    foreach (string argsX in args)
+                    foreach (string arg in args)
                     {
-                        if (argsX.Equals("/s", StringComparison.OrdinalIgnoreCase)
-                            || argsX.Equals("silent=true", StringComparison.OrdinalIgnoreCase)
-                            || argsX.Equals("silent=\"true\"", StringComparison.OrdinalIgnoreCase)
+                        if (arg.Equals("/s", StringComparison.OrdinalIgnoreCase)
+                            || arg.Equals("silent=true", StringComparison.OrdinalIgnoreCase)
+                            || arg.Equals("silent=\"true\"", StringComparison.OrdinalIgnoreCase)
                             )
                         {
                             bSilent = true;
@@ -71,11 +71,11 @@ namespace PortfolioDataManager {
             {
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
-                MainWindow fResultsForm = new MainWindow(args);
+                MainWindow mainWindow = new MainWindow(args);
                 // The window flags a version failure while it is being constructed; in that case
                 // the app exits without showing it.
-                if ((fResultsForm != null) && !fResultsForm.bVersionFailure)
-                    Application.Run(fResultsForm);
+                if ((mainWindow != null) && !mainWindow.bVersionFailure)
+                    Application.Run(mainWindow);
             }
             return;
 

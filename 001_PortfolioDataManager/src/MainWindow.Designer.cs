@@ -52,9 +52,9 @@ namespace PortfolioDataManager
             this.panelHeader.Name = "panelHeader";
             this.panelHeader.Size = new System.Drawing.Size(514, 72);
             this.panelHeader.TabIndex = 6;
-            this.panelHeader.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseDown);
-            this.panelHeader.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseMove);
-            this.panelHeader.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseUp);
+            this.panelHeader.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseDown);
+            this.panelHeader.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseMove);
+            this.panelHeader.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseUp);
             // 
             // pictureBox_Close
             // 
@@ -65,8 +65,8 @@ namespace PortfolioDataManager
             this.pictureBox_Close.TabIndex = 2;
             this.pictureBox_Close.TabStop = false;
             this.pictureBox_Close.Click += new System.EventHandler(this.pictureBox_Close_Click);
-            this.pictureBox_Close.MouseEnter += new System.EventHandler(this.pictureBox2_MouseEnter);
-            this.pictureBox_Close.MouseLeave += new System.EventHandler(this.pictureBox2_MouseLeave);
+            this.pictureBox_Close.MouseEnter += new System.EventHandler(this.pictureBox_Close_MouseEnter);
+            this.pictureBox_Close.MouseLeave += new System.EventHandler(this.pictureBox_Close_MouseLeave);
             // 
             // label_Title
             // 
@@ -79,9 +79,9 @@ namespace PortfolioDataManager
             this.label_Title.TabIndex = 1;
             this.label_Title.Text = "Dalladex 6.0 Spatial Data Install";
             this.label_Title.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.label_Title.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseDown);
-            this.label_Title.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseMove);
-            this.label_Title.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseUp);
+            this.label_Title.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseDown);
+            this.label_Title.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseMove);
+            this.label_Title.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseUp);
             // 
             // pictureBox1
             // 
@@ -93,9 +93,9 @@ namespace PortfolioDataManager
             this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.pictureBox1.TabIndex = 0;
             this.pictureBox1.TabStop = false;
-            this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseDown);
-            this.pictureBox1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseMove);
-            this.pictureBox1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseUp);
+            this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseDown);
+            this.pictureBox1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseMove);
+            this.pictureBox1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseUp);
             // 
             // panel_Body
             // 
@@ -153,9 +153,9 @@ namespace PortfolioDataManager
             this.panel_Footer.Name = "panel_Footer";
             this.panel_Footer.Size = new System.Drawing.Size(514, 41);
             this.panel_Footer.TabIndex = 8;
-            this.panel_Footer.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseDown);
-            this.panel_Footer.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseMove);
-            this.panel_Footer.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseUp);
+            this.panel_Footer.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseDown);
+            this.panel_Footer.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseMove);
+            this.panel_Footer.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panelHeader_MouseUp);
             // 
             // button_Help
             // 

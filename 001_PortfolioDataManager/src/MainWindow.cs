@@ -14,8 +14,6 @@ namespace PortfolioDataManager
         {
             InitializeComponent();
 
-            string sysDir = Environment.GetFolderPath(Environment.SpecialFolder.System);
-
 
 
             // The ini must be read before any Constants value below is used.
@@ -148,7 +146,7 @@ namespace PortfolioDataManager
         internal bool bUninstall = false;
         internal bool bVersionFailure = false;
 
-        //For panel1 dragging
+        //For panelHeader dragging
         private Point m_dragOriginPoint;
         private bool bMove = false;
 
@@ -194,7 +192,7 @@ namespace PortfolioDataManager
             }
             else if (nCurrentWizardPage == (m_WizardPages.Count - 3))
             {
-                // Next on this page starts the job, hence the Finish caption.
+                // Next on this page starts the job, hence the Finish strList.
                 button_Next.Text = "&Finish";
             }
             else
@@ -279,44 +277,44 @@ namespace PortfolioDataManager
                     strFinishString = "Uninstalled the following datasets:\r\n\r\n";
 
                     string msg = "Are you sure you want to uninstall the following datasets?";
-                    string caption = "";
+                    string strList = "";
 
                     string strProduct = "";
-                    string strProdEnding = "";
+                    string strProductName = "";
 
                     foreach (IUninstall node in m_wizardUninstall.m_ListSelectedNodes)
                     {
-                        strProdEnding = "";
+                        strProductName = "";
 
                         if (node is UndoLog)
                         {
-                            UndoLog ULog = (node as UndoLog);
+                            UndoLog log = (node as UndoLog);
 
-                            strProdEnding = Constants.StandardProductName(ULog.m_strProduct);
+                            strProductName = Constants.StandardProductName(log.m_strProduct);
 
                             // A product heading is written only when the product differs from the
                             // previous node's, ignoring case. Products A, a, B give headings A and
                             // B; A, B, A gives three headings.
-                            if (!strProduct.Equals(strProdEnding, StringComparison.OrdinalIgnoreCase))
+                            if (!strProduct.Equals(strProductName, StringComparison.OrdinalIgnoreCase))
                             {
-                                caption += strProdEnding + ":\r\n";
-                                strFinishString += strProdEnding + ":\r\n";
-                                strProduct = strProdEnding;
+                                strList += strProductName + ":\r\n";
+                                strFinishString += strProductName + ":\r\n";
+                                strProduct = strProductName;
                             }
 
-                            caption += strTab + WizardUninstall.GetBaseDescription(ULog) + "\r\n";
-                            strFinishString += strTab + WizardUninstall.GetBaseDescription(ULog) + "\r\n";
+                            strList += strTab + WizardUninstall.GetBaseDescription(log) + "\r\n";
+                            strFinishString += strTab + WizardUninstall.GetBaseDescription(log) + "\r\n";
                         }
                     }
                     strFinishString += "\r\n\r\n";
 
                     // Any answer but Yes throws, and the catch below returns to the page before
                     // Progress.
-                    if (ConfirmMessageBox.Show(this, msg, caption, Constants.AppName) != DialogResult.Yes)
+                    if (ConfirmMessageBox.Show(this, msg, strList, Constants.AppName) != DialogResult.Yes)
                         throw new Exception("User Canceled");
                 }
 
-                List<InstallProduct> ListInstall = new List<InstallProduct>();
+                List<InstallProduct> listInstall = new List<InstallProduct>();
 
                 string strInstallDir = "";
                 bool bIsServer = false;
@@ -324,23 +322,23 @@ namespace PortfolioDataManager
 
                 if (m_wizardInstall != null && m_wizardInstall.m_ListSelectedNodes.Count > 0)
                 {
-                    ListInstall = m_wizardInstall.m_ListSelectedNodes;
+                    listInstall = m_wizardInstall.m_ListSelectedNodes;
 
                     strFinishString += "Installed the following datasets:\r\n\r\n";
 
                     string strProduct = "";
-                    string strProdEnding = "";
-                    foreach (InstallProduct IProd in ListInstall)
+                    string strProductName = "";
+                    foreach (InstallProduct prod in listInstall)
                     {
-                        strProdEnding = Constants.StandardProductName(IProd.m_strProduct);
+                        strProductName = Constants.StandardProductName(prod.m_strProduct);
 
-                        if (!strProduct.Equals(strProdEnding, StringComparison.OrdinalIgnoreCase))
+                        if (!strProduct.Equals(strProductName, StringComparison.OrdinalIgnoreCase))
                         {
-                            strFinishString += strProdEnding + ":\r\n";
-                            strProduct = strProdEnding;
+                            strFinishString += strProductName + ":\r\n";
+                            strProduct = strProductName;
                         }
 
-                        strFinishString += strTab + IProd.ToString() + "\r\n";
+                        strFinishString += strTab + prod.ToString() + "\r\n";
 
                     }
 
@@ -380,7 +378,7 @@ namespace PortfolioDataManager
                 // successful run moves to it.
                 m_wizardFinish.textBox_FinishMessage.Text = strFinishString;
 
-                Run.DoRun(m_wizardUninstall.m_ListSelectedNodes, ListInstall, strInstallDir, bIsServer, this, bIsValidPrepareLocation, addOnData.m_ListAddOnOnly);
+                Run.DoRun(m_wizardUninstall.m_ListSelectedNodes, listInstall, strInstallDir, bIsServer, this, bIsValidPrepareLocation, addOnData.m_ListAddOnOnly);
             }
             catch (Exception ex)
             {
@@ -418,7 +416,7 @@ namespace PortfolioDataManager
             }
         }
 
-        private void panel1_MouseDown(object sender, MouseEventArgs e)
+        private void panelHeader_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
@@ -428,13 +426,13 @@ namespace PortfolioDataManager
             }
         }
 
-        private void panel1_MouseUp(object sender, MouseEventArgs e)
+        private void panelHeader_MouseUp(object sender, MouseEventArgs e)
         {
             (sender as Control).Capture = false;
             bMove = false;
         }
 
-        private void panel1_MouseMove(object sender, MouseEventArgs e)
+        private void panelHeader_MouseMove(object sender, MouseEventArgs e)
         {
             if (bMove)
             {
@@ -445,12 +443,12 @@ namespace PortfolioDataManager
             }
         }
 
-        private void pictureBox2_MouseEnter(object sender, EventArgs e)
+        private void pictureBox_Close_MouseEnter(object sender, EventArgs e)
         {
             pictureBox_Close.Image = m_ImageCloseActive;
         }
 
-        private void pictureBox2_MouseLeave(object sender, EventArgs e)
+        private void pictureBox_Close_MouseLeave(object sender, EventArgs e)
         {
             pictureBox_Close.Image = m_ImageClose;
         }

@@ -100,31 +100,31 @@ namespace PortfolioDataManager
                 }
 
 
-                RegistryKey key2;
+                RegistryKey keyUninstall;
                 try
                 {
                     // Machine-wide registration needs write access to the local machine hive; on
                     // failure it falls back to the current user's list.
-                    key2 = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\AlroVia");
+                    keyUninstall = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\AlroVia");
                     log.m_listRegLocalMachineKeys.Add(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\AlroVia");
                 }
                 catch
                 {
-                    key2 = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\AlroVia");
+                    keyUninstall = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\AlroVia");
                     log.m_listRegCurrentUserKeys.Add(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\AlroVia");
                 }
 
                 string exeFullPath = Path.Combine(Constants.DefaultUninstallProgramDir, Constants.RootProgram);
-                key2.SetValue("DisplayIcon", exeFullPath);
-                key2.SetValue("DisplayName", Constants.AppName);
-                key2.SetValue("UninstallString", "\"" + exeFullPath + "\" /Uninstall");
-                key2.SetValue("Publisher", Constants.CompanyName);
-                key2.SetValue("Contact", Constants.CompanyName);
-                key2.SetValue("HelpLink", Constants.CompanyURL);
-                key2.SetValue("URLUpdateInfo", Constants.CompanyURL);
-                key2.SetValue("Comments", Constants.Copyright);
-                key2.SetValue("InstallLocation", Constants.DefaultUninstallProgramDir);
-                key2.Close();
+                keyUninstall.SetValue("DisplayIcon", exeFullPath);
+                keyUninstall.SetValue("DisplayName", Constants.AppName);
+                keyUninstall.SetValue("UninstallString", "\"" + exeFullPath + "\" /Uninstall");
+                keyUninstall.SetValue("Publisher", Constants.CompanyName);
+                keyUninstall.SetValue("Contact", Constants.CompanyName);
+                keyUninstall.SetValue("HelpLink", Constants.CompanyURL);
+                keyUninstall.SetValue("URLUpdateInfo", Constants.CompanyURL);
+                keyUninstall.SetValue("Comments", Constants.Copyright);
+                keyUninstall.SetValue("InstallLocation", Constants.DefaultUninstallProgramDir);
+                keyUninstall.Close();
 
                 RegistryKey keycompat = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Compatibility Assistant\Persisted");
                 // Records the executable under the compatibility assistant's persisted list for
@@ -153,8 +153,8 @@ namespace PortfolioDataManager
                 {
                     // The program undo log sits beside the installer, named
                     // TelbelorDataInstall_Program.log.
-                    string iniFilePath = destPath + @"\TelbelorDataInstall_Program.log";
-                    UndoLog prevLog = UndoLog.Read(iniFilePath);
+                    string strLogPath = destPath + @"\TelbelorDataInstall_Program.log";
+                    UndoLog prevLog = UndoLog.Read(strLogPath);
                     prevLog.DoUninstall(progress);
 
                     // Once the ini-based log is handled the registry path is skipped; any failure

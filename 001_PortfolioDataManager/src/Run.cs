@@ -23,7 +23,7 @@ namespace PortfolioDataManager
         private Exception m_ResultException;
 
         private Run(List<IUninstall> listUninstalls, List<InstallProduct> listInstalls, 
-            string strDestPath, bool bNetwork, MainWindow mainWin, bool bPrepareNetworkInstall, List<IUninstall> ListAddOnOnly)
+            string strDestPath, bool bNetwork, MainWindow mainWin, bool bPrepareNetworkInstall, List<IUninstall> listAddOnOnly)
         {
             this.listUninstalls = listUninstalls;
             this.listInstalls = listInstalls;
@@ -31,7 +31,7 @@ namespace PortfolioDataManager
             this.bNetwork = bNetwork;
             this.mainWin = mainWin;
             this.bPrepareNetworkInstall = bPrepareNetworkInstall;
-            m_ListAddOnOnly = ListAddOnOnly;
+            m_ListAddOnOnly = listAddOnOnly;
         }
 
         private void DoWork()
@@ -139,11 +139,11 @@ namespace PortfolioDataManager
                 try
                 {
                     Constants.CopyInstallerFiles(strDestPath);
-                    string _strDataProductsIniPath = Path.Combine(strDestPath, Constants.IniFileName);
+                    string strIniPath = Path.Combine(strDestPath, Constants.IniFileName);
                     // The copied settings file is made writable before the data set list is
                     // written into it.
-                    File.SetAttributes(_strDataProductsIniPath, FileAttributes.Normal);
-                    TaldaRio.IniFile iniFile = new TaldaRio.IniFile(_strDataProductsIniPath, false);
+                    File.SetAttributes(strIniPath, FileAttributes.Normal);
+                    TaldaRio.IniFile iniFile = new TaldaRio.IniFile(strIniPath, false);
                     List<string> listDS = new List<string>();
                     foreach (InstallProduct prod in listInstalls)
                     {

@@ -213,7 +213,6 @@ namespace PortfolioDataManager
                         // earlier in the argument list are not written to it.
                         m_strErrorLog = args[++i];
 
-                        string file = Path.GetFileName(m_strErrorLog);
                         string directory = Path.GetDirectoryName(m_strErrorLog);
                         try
                         {
@@ -357,10 +356,10 @@ namespace PortfolioDataManager
             if (uninstall.m_ListSelectedNodes.Count > 0)
             {
                 List<InstallProduct> listInstall = new List<InstallProduct>();
-                List<IUninstall> listUninstalls = new List<IUninstall>();
+                List<IUninstall> listAddOnOnly = new List<IUninstall>();
                 // The run comes first; the listing that follows only logs what was selected, not
                 // whether each item succeeded.
-                Run.DoRun(uninstall.m_ListSelectedNodes, listInstall, m_strInstallDir, m_bRegisterNetwork, null, m_bPrepareNetwork, listUninstalls);
+                Run.DoRun(uninstall.m_ListSelectedNodes, listInstall, m_strInstallDir, m_bRegisterNetwork, null, m_bPrepareNetwork, listAddOnOnly);
 
                 WriteToLog("Uninstalling the following datasets:", false);
                 string strCurProd = "";
@@ -459,8 +458,8 @@ namespace PortfolioDataManager
                     uninstall.SetInstall(install, true);
                     uninstall.CreateSelectedNodes(true, true);
 
-                    List<IUninstall> listUninstalls = new List<IUninstall>();
-                    Run.DoRun(uninstall.m_ListSelectedNodes, install.m_ListSelectedNodes, strInstallDir, m_bRegisterNetwork, null, m_bPrepareNetwork, listUninstalls);
+                    List<IUninstall> listAddOnOnly = new List<IUninstall>();
+                    Run.DoRun(uninstall.m_ListSelectedNodes, install.m_ListSelectedNodes, strInstallDir, m_bRegisterNetwork, null, m_bPrepareNetwork, listAddOnOnly);
                 }
                 else
                 {

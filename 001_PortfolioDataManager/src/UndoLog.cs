@@ -53,7 +53,8 @@ namespace PortfolioDataManager
             // The log lives in the root directory and is named from the settings-file root name.
             // If it already exists, its entries are loaded so that new entries add to the earlier
             // install record.
-            m_strLogFilePath = Path.Combine(m_strRootDir = strRootDir, "TelbelorDataInstall_" + strIniFileRootName + ".log");
+            m_strRootDir = strRootDir;
+            m_strLogFilePath = Path.Combine(m_strRootDir, "TelbelorDataInstall_" + strIniFileRootName + ".log");
 
             if (File.Exists(m_strLogFilePath))
                 Read();
@@ -418,17 +419,17 @@ namespace PortfolioDataManager
             bool bIs64Machine = InstallProduct.Is64Machine();
             if (bIs64Machine)
             {
-                IntPtr OldValue = IntPtr.Zero;
+                IntPtr oldValue = IntPtr.Zero;
                 // The 64-bit entries are processed with file system redirection turned off, so
                 // their paths reach the native system folders, and redirection is restored
                 // afterwards. On a 32-bit machine these entries are never processed.
-                InstallProduct.Wow64DisableWow64FsRedirection(ref OldValue);
+                InstallProduct.Wow64DisableWow64FsRedirection(ref oldValue);
 
                 foreach (string s in m_listUnregisterAndDelFiles64)
                 {
                     removeProduct(s);
                 }
-                InstallProduct.Wow64RevertWow64FsRedirection(OldValue);
+                InstallProduct.Wow64RevertWow64FsRedirection(oldValue);
             }
             foreach (string s in m_listUnregisterAndDelDir)
             {

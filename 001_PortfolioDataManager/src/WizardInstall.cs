@@ -94,7 +94,7 @@ namespace PortfolioDataManager
 						{
 							if ((install.m_dMinimumCompatibleVersion <= minVersion) && (minVersion <= install.m_dMaximumCompatibleVersion))
 							{
-								string StandardProduct = Constants.StandardProductName(strProduct);
+								string strStandardProduct = Constants.StandardProductName(strProduct);
 
 								install.m_bSelected = kvp.Value;
 
@@ -104,14 +104,14 @@ namespace PortfolioDataManager
 								bool bFound = false;
 								foreach (string str in m_Products)
 								{
-									if (StandardProduct == str)
+									if (strStandardProduct == str)
 									{
 										bFound = true;
 										break;
 									}
 								}
 								if (!bFound)
-									m_Products.Add(StandardProduct);
+									m_Products.Add(strStandardProduct);
 							}
 						}
 					}
@@ -125,17 +125,17 @@ namespace PortfolioDataManager
 						}
 					}
 				}
-				catch (Exception Ex)
+				catch (Exception ex)
 				{
 					// When errors are hidden, every failure, a cancel included, only skips that
 					// file.
 					if (bShowErrors)
 					{
-						if (Ex.Message == "User Canceled")
+						if (ex.Message == "User Canceled")
 							throw new Exception("User Canceled");
 						else
 						{
-							string strError = "There was an error reading the ini file \"" + kvp.Key + "\": " + Ex.Message;
+							string strError = "There was an error reading the ini file \"" + kvp.Key + "\": " + ex.Message;
 							MessageBox.Show(this, strError, Constants.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 						}
 					}
@@ -200,7 +200,7 @@ namespace PortfolioDataManager
 				isVisible = true;
 			}
 			else
-				if (!Visible && isVisible)
+				if (isVisible)
 				{
 					GetSelectedNodes();
 					isVisible = false;
@@ -231,17 +231,17 @@ namespace PortfolioDataManager
 		{
 			var strSelection = m_treeEnumerator.SelectAll();
 
-			int i;
-			int j;
-			treeInstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strSelection), out i, out j);
+			int nFound;
+			int nNotFound;
+			treeInstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strSelection), out nFound, out nNotFound);
 		}
 		void LimitSelection()
 		{
 			string strSelection = m_treeEnumerator.LimitSelection();
 
-			int i;
-			int j;
-			treeInstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strSelection), out i, out j);
+			int nFound;
+			int nNotFound;
+			treeInstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strSelection), out nFound, out nNotFound);
 		}
 
 		/// <summary>

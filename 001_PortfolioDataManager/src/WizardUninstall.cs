@@ -55,7 +55,7 @@ namespace PortfolioDataManager {
                 this.toolTip1.SetToolTip(this.button_None, "Deselects all of the datasets.");
 
             }
-            else if (bFromCmdLine)
+            else
             {
                 // Assigns the same list object rather than a copy, so both fields name one list.
                 if (bSelectAll)
@@ -75,7 +75,7 @@ namespace PortfolioDataManager {
                 CreateSelectedNodes(false, false);
                 isVisible = true;
             }
-            else if (!this.Visible && isVisible)
+            else if (isVisible)
             {
                 GetSelectedNodes();
                 isVisible = false;
@@ -88,7 +88,7 @@ namespace PortfolioDataManager {
             // equals dataSetName, ignoring case, are listed. An empty prodName accepts any
             // product. dataSetName must not be null.
             bool bReadAllDatasets = dataSetName.Equals("All", StringComparison.OrdinalIgnoreCase);
-            List<string> listUninstallIniFiles = new List<string>();
+            List<string> listUndoLogPaths = new List<string>();
             // First get the list of Registry Uninstall Log Files (new portfolios only)
             try
             {
@@ -101,7 +101,7 @@ namespace PortfolioDataManager {
                     {
                         // Each value name is an undo log path.
                         foreach (String keyName in rk.GetValueNames())
-                            listUninstallIniFiles.Add(keyName);
+                            listUndoLogPaths.Add(keyName);
                         rk.Close();
                     }
                 }
@@ -118,12 +118,12 @@ namespace PortfolioDataManager {
                     // Non-administrators see only logs whose InstalledBy matches the current
                     // Windows account name.
                     if (Constants.IsUserAdministrator() || iniFile.Get("Uninstall", "InstalledBy", false) == WindowsIdentity.GetCurrent().Name)
-                        listUninstallIniFiles.Add(iniFile.Get("Uninstall", "LogFilePath"));
+                        listUndoLogPaths.Add(iniFile.Get("Uninstall", "LogFilePath"));
                 }
             }
 
             // Next add any product undo logs
-            foreach (string strLogPath in listUninstallIniFiles)
+            foreach (string strLogPath in listUndoLogPaths)
             {
                 // Unreadable logs return null and are neither listed nor counted.
                 UndoLog u = UndoLog.Read(strLogPath);
@@ -210,21 +210,20 @@ namespace PortfolioDataManager {
 	 
             // Logs stored under a Content path gain a Content vintage unless one with that
             // description already exists.
-            string strFMDatasetFilesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Constants.ProgramDataFolder + "AddOnData");
-            if (Directory.Exists(strFMDatasetFilesPath))
+            string strAddOnDataFilesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Constants.ProgramDataFolder + "AddOnData");
+            if (Directory.Exists(strAddOnDataFilesPath))
             {
-                DirectoryInfo parentDir = new DirectoryInfo(strFMDatasetFilesPath);
+                DirectoryInfo parentDir = new DirectoryInfo(strAddOnDataFilesPath);
                 foreach (DirectoryInfo dir in parentDir.GetDirectories())
                 {
-                    DirectoryInfo inDIfm = new DirectoryInfo(dir.FullName);
-                    foreach (FileInfo fi in inDIfm.GetFiles("*.ini"))
+                    foreach (FileInfo fi in dir.GetFiles("*.ini"))
                     {
                         IniFile iniFile = new IniFile(Path.Combine(dir.FullName, fi.Name), false);
                         string strFilePath = iniFile.Get("Settings", "Path", "");
                         // Removes every occurrence of the folder name, not just a trailing one.
                         // With folder Foo and Path "C:\Data\Content\Foo", the prefix matched
                         // against log paths is "C:\Data\Content\".
-                        strFilePath = strFilePath.Replace(inDIfm.Name, "");
+                        strFilePath = strFilePath.Replace(dir.Name, "");
 
                         foreach (UndoLog u in m_ListUndoLogs)
                         {
@@ -270,8 +269,7 @@ namespace PortfolioDataManager {
 
             if (bFound)
             {
-		    	DirectoryInfo inDIglobal = new DirectoryInfo(dir.FullName);
-	            foreach (FileInfo fi in inDIglobal.GetFiles("*.ini"))
+	            foreach (FileInfo fi in dir.GetFiles("*.ini"))
 	            {
 		            IniFile iniFile = new IniFile(Path.Combine(dir.FullName, fi.Name), false);
 		            string strVintage = iniFile.Get("Settings", "DbSetVintage", "0000.0");
@@ -317,15 +315,15 @@ namespace PortfolioDataManager {
         void SetSelectionAll()
         {
             string strCurrentSelection = m_treeEnumerator.SelectAll();
-            int iInt1, iInt2;
-            treeUninstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strCurrentSelection), out iInt1, out iInt2);
+            int nFound, nNotFound;
+            treeUninstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strCurrentSelection), out nFound, out nNotFound);
 
         }
 
         void SetCurrentSelection(string strCurrentSelection)
         {
-            int iInt1, iInt2;
-            treeUninstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strCurrentSelection), out iInt1, out iInt2);
+            int nFound, nNotFound;
+            treeUninstalls.SetSelection(m_treeEnumerator.TranslateSelectedValueToTreeNode(strCurrentSelection), out nFound, out nNotFound);
         }
 
         private void button_All_Click (object sender, EventArgs e)
@@ -377,23 +375,23 @@ namespace PortfolioDataManager {
             int iPos = u.m_strDescription.IndexOf('(');
             if (iPos > 0)
             {
-                string strPath = OldProductName(u.m_strProduct);
+                string strOldName = OldProductName(u.m_strProduct);
                 // Keeps the Substring below in range. A '(' at index 0, or no '(' at all, also
                 // leaves the description whole.
-                if (strPath.Length <= u.m_strDescription.Length - (iPos + 1))
+                if (strOldName.Length <= u.m_strDescription.Length - (iPos + 1))
                 {
                     strBaseDescription = u.m_strDescription.Substring(0, iPos);
                     strBaseDescription = strBaseDescription.Trim();
 
                     // only remove the product from the base description if it matches
-                    if (string.Compare(strPath, u.m_strDescription.Substring(iPos + 1, strPath.Length), true) != 0)
+                    if (string.Compare(strOldName, u.m_strDescription.Substring(iPos + 1, strOldName.Length), true) != 0)
                         strBaseDescription = u.m_strDescription;
                 }
             }
             return strBaseDescription;
         }
 
-        void LoadBaseVintage(string s, string valueForMapOnly, UndoLog u)
+        void LoadBaseVintage(string strRegKey, string valueForMapOnly, UndoLog u)
         {
             // CASS descriptions must contain '-', or Substring throws. The text before it goes in
             // the base-name slot that new CASS products are matched on. The vintage stays empty
@@ -401,15 +399,15 @@ namespace PortfolioDataManager {
             if (u.m_strProduct == "CASS")
             {
                 // CASS readers now use the following Set Name parsing
-                string svintage = u.m_strDescription.Substring(0, u.m_strDescription.IndexOf('-')).Trim();
+                string strBaseName = u.m_strDescription.Substring(0, u.m_strDescription.IndexOf('-')).Trim();
                 string strBase = GetBaseDescription(u);
-                m_UninstallVintage.Add(new BaseVintage(u.m_strProduct, strBase, svintage, ""));
+                m_UninstallVintage.Add(new BaseVintage(u.m_strProduct, strBase, strBaseName, ""));
 
             }
             else
             {
                 // A missing key adds nothing, though the caller still counts it.
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(s);
+                RegistryKey rk = Registry.LocalMachine.OpenSubKey(strRegKey);
                 if (rk != null)
                 {
                     string strBase = GetBaseDescription(u);
@@ -443,11 +441,11 @@ namespace PortfolioDataManager {
         /// Ignored when the install page has no vintages, leaving any earlier newProducts in place.
         /// Replace is enabled only in the GUI.
         /// </summary>
-        internal void SetInstall(WizardInstall installedProducts, bool bFromCmdLine)
+        internal void SetInstall(WizardInstall wizardInstall, bool bFromCmdLine)
         {
-            if (installedProducts.m_InstallVintage.Count == 0)
+            if (wizardInstall.m_InstallVintage.Count == 0)
                 return;
-            newProducts = installedProducts;
+            newProducts = wizardInstall;
             if (!bFromCmdLine)
                 this.button_Replace.Enabled = true;
         }
@@ -465,19 +463,19 @@ namespace PortfolioDataManager {
 
             foreach (string s in selectedProducts)
             {
-                string[] s1 = s.Split('|');
+                string[] strParts = s.Split('|');
                 
-                string s2 = "";
-                if (s1.Length > 1)
-                    s2 = s1[1];
+                string strBaseDescription = "";
+                if (strParts.Length > 1)
+                    strBaseDescription = strParts[1];
                 
                 foreach (IUninstall u in m_ListUninstalls)
                 {
                     if (u is UndoLog)
                     {
-                        UndoLog u1 = u as UndoLog;
-                        if (Constants.StandardProductName(u1.m_strProduct) == s1[0])
-                            if ((s1.Length > 1 && GetBaseDescription(u1) == s2) || (s1.Length == 1))
+                        UndoLog log = u as UndoLog;
+                        if (Constants.StandardProductName(log.m_strProduct) == strParts[0])
+                            if ((strParts.Length > 1 && GetBaseDescription(log) == strBaseDescription) || (strParts.Length == 1))
                                 m_ListSelectedNodes.Add(u);
                     }
                 }
@@ -501,24 +499,24 @@ namespace PortfolioDataManager {
             StringBuilder sbSelected = new StringBuilder();
             bool bCASSDatasetSelected = false;
 
-            foreach (InstallProduct a in newProducts.m_ListSelectedNodes)
+            foreach (InstallProduct install in newProducts.m_ListSelectedNodes)
             {
                 bool bFound = false;
                 // CASS datasets are selected only once
-                if (a.m_strProduct == "CASS" == false || bCASSDatasetSelected == false)
+                if (install.m_strProduct != "CASS" || !bCASSDatasetSelected)
                 {
                     foreach (BaseVintage baseV in m_UninstallVintage)
                     {
-                        string strCurInstalledProduct = Constants.StandardProductName(a.m_strProduct);
+                        string strNewProduct = Constants.StandardProductName(install.m_strProduct);
 							
-                        if (strCurInstalledProduct == baseV.m_strProduct && a.m_strBasename == baseV.m_strBasename)
+                        if (strNewProduct == baseV.m_strProduct && install.m_strBasename == baseV.m_strBasename)
                         {
                             // Vintages are compared as case-insensitive strings: "2020.1" against
                             // "2019.4" passes, and equal vintages pass too. CASS ignores the
                             // vintage. Replace skips CheckUninstall, while automatic preselection
                             // requires it.
-                            if ((bReplace && (a.m_strProduct == "CASS" || string.Compare(a.m_strVintage, baseV.m_strVintage, true) >= 0)) ||
-                                (!bReplace && a.CheckUninstall() && (a.m_strProduct == "CASS" || string.Compare(a.m_strVintage, baseV.m_strVintage, true) >= 0)))
+                            if ((bReplace && (install.m_strProduct == "CASS" || string.Compare(install.m_strVintage, baseV.m_strVintage, true) >= 0)) ||
+                                (!bReplace && install.CheckUninstall() && (install.m_strProduct == "CASS" || string.Compare(install.m_strVintage, baseV.m_strVintage, true) >= 0)))
                             {
                                 foreach (UndoLog u in m_ListUndoLogs)
                                 {
@@ -679,12 +677,12 @@ namespace PortfolioDataManager {
                     bFound = false;
                     if (u is UndoLog)
                     {
-                        UndoLog u1 = u as UndoLog;
+                        UndoLog log = u as UndoLog;
                         foreach (string product in m_Products)
-                            if (Constants.StandardProductName(u1.m_strProduct) == product)
+                            if (Constants.StandardProductName(log.m_strProduct) == product)
                                 bFound = true;
                         if (!bFound)
-                            m_Products.Add(Constants.StandardProductName(u1.m_strProduct));
+                            m_Products.Add(Constants.StandardProductName(log.m_strProduct));
                     }
                 }
                 m_Products.Sort(delegate(string a, string b) { return string.Compare(a, b, true); });
@@ -728,13 +726,13 @@ namespace PortfolioDataManager {
                 {
                     if (u is UndoLog)
                     {
-                        UndoLog u1 = u as UndoLog;
-                        string strProduct = Constants.StandardProductName(u1.m_strProduct);
+                        UndoLog log = u as UndoLog;
+                        string strProduct = Constants.StandardProductName(log.m_strProduct);
                         if (strProduct == TreeNodeId)
                         {
                             ITreeEnumerator_Node node = new ITreeEnumerator_Node();
 
-                            string strBaseDescription = WizardUninstall.GetBaseDescription(u1);
+                            string strBaseDescription = WizardUninstall.GetBaseDescription(log);
                             node.Description = strBaseDescription;
 
                             // Must match the parsing in GetSelectedNodes and the '|' delimiter. A

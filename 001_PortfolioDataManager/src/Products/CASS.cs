@@ -21,7 +21,7 @@ namespace PortfolioDataManager.Products
         private string strLicense;
         private string strVintage;
 
-        public CASS(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public CASS(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             this.strDescription = iniFile.Get("CASS", "Description");
@@ -37,7 +37,7 @@ namespace PortfolioDataManager.Products
             // The description must contain a '-'; without one IndexOf returns -1 and Substring
             // throws. "ABC-2020" gives "ABC".
             string strDataset = this.strDescription.Substring(0, this.strDescription.IndexOf('-'));
-            m_InstallVintage.Add(new BaseVintage("CASS", this.strDescription, strDataset, this.strVintage));
+            listInstallVintage.Add(new BaseVintage("CASS", this.strDescription, strDataset, this.strVintage));
             if (this.bIsCanada)
             {
                 m_strBasename = "Dalladex CanadaAddress";

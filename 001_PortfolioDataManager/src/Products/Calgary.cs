@@ -20,7 +20,7 @@ namespace PortfolioDataManager.Products
         private string strInstallDS_BaseNameDesc;
         private string strInstallDS_Vintage;
 
-        public Calgary(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public Calgary(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             strInstallDS_Cosmetic = iniFile.Get("DataSet", "DbSetDesc");
@@ -32,7 +32,7 @@ namespace PortfolioDataManager.Products
 
             // Adds this data set to the caller's vintage list as a side effect of construction, so
             // building the object twice lists it twice.
-            m_InstallVintage.Add(new BaseVintage("CALGARY", strInstallDS_Cosmetic, strInstallDS_BaseName, strInstallDS_Vintage));
+            listInstallVintage.Add(new BaseVintage("CALGARY", strInstallDS_Cosmetic, strInstallDS_BaseName, strInstallDS_Vintage));
             this.m_strBasename = strInstallDS_BaseName;
             this.m_strVintage = strInstallDS_Vintage;
 

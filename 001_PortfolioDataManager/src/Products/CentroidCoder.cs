@@ -19,7 +19,7 @@ namespace PortfolioDataManager.Products
         private string strInstallDS_BaseNameDesc;
         private string strInstallDS_Vintage;
 
-        public CentroidCoder(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public CentroidCoder(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             strInstallDS_Cosmetic = iniFile.Get("DataSet", "DbSetDesc");
@@ -29,7 +29,7 @@ namespace PortfolioDataManager.Products
             strInstallDS_BaseNameDesc = iniFile.Get("DataSet", "DbSetBaseNameDesc");
             strInstallDS_Vintage = iniFile.Get("DataSet", "DbSetVintage");
 
-            m_InstallVintage.Add(new BaseVintage("CENTROIDCODER", strInstallDS_Cosmetic, strInstallDS_BaseName, strInstallDS_Vintage));
+            listInstallVintage.Add(new BaseVintage("CENTROIDCODER", strInstallDS_Cosmetic, strInstallDS_BaseName, strInstallDS_Vintage));
             this.m_strBasename = strInstallDS_BaseName;
             this.m_strVintage = strInstallDS_Vintage;
 

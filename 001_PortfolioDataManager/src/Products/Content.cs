@@ -20,7 +20,7 @@ namespace PortfolioDataManager.Products
         private string m_strDescription;
         private Dictionary<string, string> m_dictFolders = new Dictionary<string, string>();
 
-        public Content(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public Content(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             this.m_strDataSet = iniFile.Get("Install", "DataSet");
@@ -35,7 +35,7 @@ namespace PortfolioDataManager.Products
                 if (strFolder.Length > 0)
                     m_dictFolders.Add(strKind, strFolder);
             }
-            m_InstallVintage.Add(new BaseVintage("CONTENT", this.m_strDescription, this.m_strBasename, this.m_strVintage));
+            listInstallVintage.Add(new BaseVintage("CONTENT", this.m_strDescription, this.m_strBasename, this.m_strVintage));
 
             m_strCheckPreviousForUninstall = iniFile.Get("Install", "CheckPreviousForUninstall", "false");
         }

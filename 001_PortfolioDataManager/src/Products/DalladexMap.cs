@@ -35,7 +35,7 @@ namespace PortfolioDataManager.Products
 
         private List<string> listDataSets = new List<string>();
         private List<string> listDescriptions = new List<string>();
-        public DalladexMap(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public DalladexMap(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             // Without an [Install] DataSet value the exception is caught right here and the
@@ -93,25 +93,25 @@ namespace PortfolioDataManager.Products
 
                     listDsRegInfo.Add(info);
 
-                    m_InstallVintage.Add(new BaseVintage("DALLADEXMAP", info.strInstallDS_Cosmetic, info.strInstallDS_BaseName, info.strInstallDS_Vintage));
+                    listInstallVintage.Add(new BaseVintage("DALLADEXMAP", info.strInstallDS_Cosmetic, info.strInstallDS_BaseName, info.strInstallDS_Vintage));
                 }
             }
         }
 
-        private DataSetRegInfo ReadDsRegInfo(IniFile iniFile, string strFolder, bool bRequired)
+        private DataSetRegInfo ReadDsRegInfo(IniFile iniFile, string strSection, bool bRequired)
         {
             try
             {
                 DataSetRegInfo info = new DataSetRegInfo()
                 {
-                    strInstallDS_Cosmetic = iniFile.Get(strFolder, "DbSetDesc"),
-                    strInstallDS = iniFile.Get(strFolder, "DbSet"),
-                    strInstallDS_Country = iniFile.Get(strFolder, "CountryCode"),
-                    strInstallDS_BaseName = iniFile.Get(strFolder, "DbSetBaseName"),
-                    strInstallDS_BaseNameDesc = iniFile.Get(strFolder, "DbSetBaseNameDesc"),
-                    strInstallDS_Vintage = iniFile.Get(strFolder, "DbSetVintage"),
-                    strInstallDS_FileName = iniFile.Get(strFolder, "DbSetFileName"),
-                    strInstallDS_CheckPreviousForUninstall = iniFile.Get(strFolder, "CheckPreviousForUninstall", "false")
+                    strInstallDS_Cosmetic = iniFile.Get(strSection, "DbSetDesc"),
+                    strInstallDS = iniFile.Get(strSection, "DbSet"),
+                    strInstallDS_Country = iniFile.Get(strSection, "CountryCode"),
+                    strInstallDS_BaseName = iniFile.Get(strSection, "DbSetBaseName"),
+                    strInstallDS_BaseNameDesc = iniFile.Get(strSection, "DbSetBaseNameDesc"),
+                    strInstallDS_Vintage = iniFile.Get(strSection, "DbSetVintage"),
+                    strInstallDS_FileName = iniFile.Get(strSection, "DbSetFileName"),
+                    strInstallDS_CheckPreviousForUninstall = iniFile.Get(strSection, "CheckPreviousForUninstall", "false")
                 };
 
                 return info;

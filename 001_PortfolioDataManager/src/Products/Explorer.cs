@@ -19,7 +19,7 @@ namespace PortfolioDataManager.Products
         private string strInstallDS_BaseNameDesc;
         private string strInstallDS_Vintage;
 
-        public Explorer(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public Explorer(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             strInstallDS_Cosmetic = iniFile.Get("DataSet", "DbSetDesc");
@@ -31,7 +31,7 @@ namespace PortfolioDataManager.Products
             strInstallDS_Vintage = iniFile.Get("DataSet", "DbSetVintage");
 
             // Adds this data set to the caller's vintage list during construction.
-            m_InstallVintage.Add(new BaseVintage("EXPLORER", strInstallDS_Cosmetic, strInstallDS_BaseName, strInstallDS_Vintage));
+            listInstallVintage.Add(new BaseVintage("EXPLORER", strInstallDS_Cosmetic, strInstallDS_BaseName, strInstallDS_Vintage));
             this.m_strBasename = strInstallDS_BaseName;
             this.m_strVintage = strInstallDS_Vintage;
 

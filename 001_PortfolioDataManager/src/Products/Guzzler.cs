@@ -21,7 +21,7 @@ namespace PortfolioDataManager.Products
             public string strInstallDS_CheckPreviousForUninstall;
         }
 
-        public Guzzler(TaldaRio.IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public Guzzler(TaldaRio.IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             // At most 100 sections are read: "DataSet" first, then "DataSet1" to "DataSet99".
@@ -53,25 +53,25 @@ namespace PortfolioDataManager.Products
                 listDsRegInfo.Add(dsregInfo);
                 // Every data set read is also added to the caller's vintage list under the fixed
                 // product name "GUZZLER".
-                m_InstallVintage.Add(new BaseVintage("GUZZLER", dsregInfo.strInstallDS_Cosmetic, dsregInfo.strInstallDS_BaseName, dsregInfo.strInstallDS_Vintage));
+                listInstallVintage.Add(new BaseVintage("GUZZLER", dsregInfo.strInstallDS_Cosmetic, dsregInfo.strInstallDS_BaseName, dsregInfo.strInstallDS_Vintage));
             }
         }
 
         List<DataSetRegInfo> listDsRegInfo = new List<DataSetRegInfo>();
-        private DataSetRegInfo ReadDsRegInfo(TaldaRio.IniFile iniFile, string strFolder, bool bRequired)
+        private DataSetRegInfo ReadDsRegInfo(TaldaRio.IniFile iniFile, string strSection, bool bRequired)
         {
             try
             {
                 DataSetRegInfo dsregInfo = new DataSetRegInfo();
 
-                dsregInfo.strInstallDS_Cosmetic = iniFile.Get(strFolder, "DbSetDesc");
-                dsregInfo.strInstallDS = iniFile.Get(strFolder, "DbSet");
-                dsregInfo.strInstallDS_SettingsFile = iniFile.Get(strFolder, "SettingsFileName");
-                dsregInfo.strInstallDS_Country = iniFile.Get(strFolder, "CountryCode");
-                dsregInfo.strInstallDS_BaseName = iniFile.Get(strFolder, "DbSetBaseName");
-                dsregInfo.strInstallDS_BaseNameDesc = iniFile.Get(strFolder, "DbSetBaseNameDesc");
-                dsregInfo.strInstallDS_Vintage = iniFile.Get(strFolder, "DbSetVintage");
-                dsregInfo.strInstallDS_CheckPreviousForUninstall = iniFile.Get(strFolder, "CheckPreviousForUninstall", "false");
+                dsregInfo.strInstallDS_Cosmetic = iniFile.Get(strSection, "DbSetDesc");
+                dsregInfo.strInstallDS = iniFile.Get(strSection, "DbSet");
+                dsregInfo.strInstallDS_SettingsFile = iniFile.Get(strSection, "SettingsFileName");
+                dsregInfo.strInstallDS_Country = iniFile.Get(strSection, "CountryCode");
+                dsregInfo.strInstallDS_BaseName = iniFile.Get(strSection, "DbSetBaseName");
+                dsregInfo.strInstallDS_BaseNameDesc = iniFile.Get(strSection, "DbSetBaseNameDesc");
+                dsregInfo.strInstallDS_Vintage = iniFile.Get(strSection, "DbSetVintage");
+                dsregInfo.strInstallDS_CheckPreviousForUninstall = iniFile.Get(strSection, "CheckPreviousForUninstall", "false");
                 return dsregInfo;
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace PortfolioDataManager.Products
         string strInstallDS_BaseNameDesc = null;
         string strInstallDS_Vintage = null;
 
-        public Portfolio(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public Portfolio(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             Install_Name = iniFile.Get("Install", "Name");
@@ -71,7 +71,7 @@ namespace PortfolioDataManager.Products
 
             // Registers this product's base name and vintage so the caller can compare it with
             // other installed vintages.
-            m_InstallVintage.Add(new BaseVintage("PORTFOLIO", ToString(), strInstallDS_BaseName, strInstallDS_Vintage));
+            listInstallVintage.Add(new BaseVintage("PORTFOLIO", ToString(), strInstallDS_BaseName, strInstallDS_Vintage));
             m_strBasename = strInstallDS_BaseName;
             m_strVintage = strInstallDS_Vintage;
 
@@ -225,7 +225,7 @@ namespace PortfolioDataManager.Products
             {
                 try
                 {
-                    string strFile = ini.Get(strSection, strRoot + i.ToString()).ToString();
+                    string strFile = ini.Get(strSection, strRoot + i.ToString());
                     string strFilename = Path.GetFileName(strFile);
                     if (strFile != null && !string.IsNullOrEmpty(strFile) && !dictFiles.ContainsKey(strFilename))
                     {

@@ -12,7 +12,7 @@ namespace PortfolioDataManager.Products
         private string m_strDataSet;
         private string m_strDescription;
 
-        public StreetWare(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public StreetWare(IniFile iniFile, List<BaseVintage> listInstallVintage)
             : base(iniFile)
         {
             this.m_strDataSet = iniFile.Get("Install", "DataSet");

@@ -14,7 +14,7 @@ namespace PortfolioDataManager.Products
         private string m_strDescription;
         private string m_Vintage;
 
-        public Zip9Coder(IniFile iniFile, List<BaseVintage> m_InstallVintage)
+        public Zip9Coder(IniFile iniFile, List<BaseVintage> listInstallVintage)
           : base(iniFile)
         {
 
@@ -22,7 +22,7 @@ namespace PortfolioDataManager.Products
             this.m_strDescription = iniFile.Get("Install", "Description");
             // "0000.0" is used when the settings file gives no vintage.
             this.m_Vintage = iniFile.Get("Install", "DbSetVintage", "0000.0");
-            m_InstallVintage.Add(new BaseVintage("Zip9Coder", this.m_strDescription, "ZIP9CODER", this.m_Vintage));
+            listInstallVintage.Add(new BaseVintage("Zip9Coder", this.m_strDescription, "ZIP9CODER", this.m_Vintage));
             this.m_strBasename = "ZIP9CODER";
             this.m_strVintage = this.m_Vintage;
 

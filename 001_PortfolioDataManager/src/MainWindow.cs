@@ -165,7 +165,7 @@ namespace PortfolioDataManager
             (m_WizardPages[nCurrentWizardPage].wiz as UserControl).Visible = true;
 
             // Back is disabled on Welcome and Finish.
-            button_Back.Enabled = ((nCurrentWizardPage == 0) || (nCurrentWizardPage == (m_WizardPages.Count - 1))) ? false : true;
+            button_Back.Enabled = !((nCurrentWizardPage == 0) || (nCurrentWizardPage == (m_WizardPages.Count - 1)));
             pictureBox_Close.Enabled = true;
 
             panel_Footer.Enabled = true;
@@ -386,8 +386,8 @@ namespace PortfolioDataManager
                 nCurrentWizardPage--;
                 RefreshCurrentPage();
 
-                string msg2 = "There was an error: " + ex.Message;
-                MessageBox.Show(this, msg2, Constants.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                string msg = "There was an error: " + ex.Message;
+                MessageBox.Show(this, msg, Constants.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -492,7 +492,7 @@ static char *Render(xmlDocPtr doc, const wchar16 *formatName, int *length)
 	return result;
 }
 
-int ComposerRenderDocument(xmlDocPtr doc, const wchar16 *outputFilename, const wchar16 *mtlaFormatName,
+int ComposerRenderDocument(xmlDocPtr doc, const wchar16 *outputFilename, const wchar16 *formatName,
 	const wchar16 *tempDir, int tempFileLifeTimeInSeconds, const wchar16 *serverPath)
 {
 	char *path = Utf16To8(outputFilename), *data;
@@ -502,7 +502,7 @@ int ComposerRenderDocument(xmlDocPtr doc, const wchar16 *outputFilename, const w
 		free(path);
 		return 0;
 	}
-	data = Render(doc, mtlaFormatName, &length);
+	data = Render(doc, formatName, &length);
 	if (data) {
 		file = path ? fopen(path, "wb") : NULL;
 		written = file && fwrite(data, 1, length, file) == (size_t)length;
@@ -516,14 +516,14 @@ int ComposerRenderDocument(xmlDocPtr doc, const wchar16 *outputFilename, const w
 	return written;
 }
 
-int ComposerRenderDocumentToMem(xmlDocPtr doc, char **outBuf, int *outLen, const wchar16 *mtlaFormatName,
+int ComposerRenderDocumentToMem(xmlDocPtr doc, char **outBuf, int *outLen, const wchar16 *formatName,
 	const wchar16 *tempDir, int tempFileLifeTimeInSeconds, const wchar16 *serverPath)
 {
 	*outBuf = NULL;
 	*outLen = 0;
 	if (!Begin(doc))
 		return 0;
-	*outBuf = Render(doc, mtlaFormatName, outLen);
+	*outBuf = Render(doc, formatName, outLen);
 	return *outBuf != NULL;
 }
 

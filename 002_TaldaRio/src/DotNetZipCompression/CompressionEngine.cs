@@ -20,9 +20,9 @@ namespace DotNetZipCompression
 
         public static void Extract(string archiveFile, string destinationFolder)
         {
-            using (ZipFile archieve = ZipFile.Read(archiveFile))
+            using (ZipFile archive = ZipFile.Read(archiveFile))
             {
-                archieve.ExtractAll(destinationFolder);
+                archive.ExtractAll(destinationFolder);
             }
         }
 
@@ -32,10 +32,10 @@ namespace DotNetZipCompression
         {
             CallbackExtractAllProgress = pCallBackExtractProgress;              
             
-            using (ZipFile archieve = ZipFile.Read(archiveFile))
+            using (ZipFile archive = ZipFile.Read(archiveFile))
             {
-                archieve.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(ExtractAllProgressHandler);
-                archieve.ExtractAll(destinationFolder, ExtractExistingFileAction.OverwriteSilently);
+                archive.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(ExtractAllProgressHandler);
+                archive.ExtractAll(destinationFolder, ExtractExistingFileAction.OverwriteSilently);
             }
         }
 
@@ -66,12 +66,12 @@ namespace DotNetZipCompression
 
         public static void Extract(string archiveFile, string destinationFolder, int fileIndex)
         {
-            using (ZipFile archieve = ZipFile.Read(archiveFile))
+            using (ZipFile archive = ZipFile.Read(archiveFile))
             {
-                if(fileIndex<0 || fileIndex>= archieve.Count) return;
+                if(fileIndex<0 || fileIndex>= archive.Count) return;
 
                 int i=0;
-                foreach (ZipEntry file in archieve.Entries)
+                foreach (ZipEntry file in archive.Entries)
                 {
                     if (i == fileIndex)
                     {
@@ -86,12 +86,12 @@ namespace DotNetZipCompression
         public static byte[] Extract(string archiveFile, int fileIndex)
         {
             MemoryStream memStream = new MemoryStream();
-            using (ZipFile archieve = ZipFile.Read(archiveFile))
+            using (ZipFile archive = ZipFile.Read(archiveFile))
             {
-                if (fileIndex < 0 || fileIndex >= archieve.Count) return new byte[0]; 
+                if (fileIndex < 0 || fileIndex >= archive.Count) return new byte[0]; 
                 
                 int i = 0;
-                foreach (ZipEntry file in archieve.Entries)
+                foreach (ZipEntry file in archive.Entries)
                 {
                     if (i == fileIndex)
                     {
@@ -114,10 +114,10 @@ namespace DotNetZipCompression
         public static string[] List(string archiveFile, ref string comment)
         {
             List<string> list = new List<string>();
-            using (ZipFile archieve = ZipFile.Read(archiveFile))
+            using (ZipFile archive = ZipFile.Read(archiveFile))
             {
-                comment = archieve.Comment;
-                foreach (ZipEntry entry in archieve.Entries)
+                comment = archive.Comment;
+                foreach (ZipEntry entry in archive.Entries)
                 {
                     list.Add(entry.FileName.Replace("/", "\\"));
                 }
@@ -132,7 +132,7 @@ namespace DotNetZipCompression
         /// <param name="path">path where files should be located</param>      
         public static bool Compress(string archiveFile, string path)
         {
-            return Compress(archiveFile, path, "", (CallbackZipProgress_Delegate)null);
+            return Compress(archiveFile, path, "", null);
         }
 
         public static event CallbackZipProgress_Delegate CallbackZipProgress;
@@ -179,9 +179,9 @@ namespace DotNetZipCompression
 
         public static string GetArchiveComment(string archiveFile)
         {
-            using (ZipFile archieve = ZipFile.Read(archiveFile))
+            using (ZipFile archive = ZipFile.Read(archiveFile))
             {
-                return archieve.Comment;
+                return archive.Comment;
             }
         }
 

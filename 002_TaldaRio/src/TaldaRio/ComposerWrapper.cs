@@ -104,11 +104,11 @@ namespace TaldaRio
 
         [System.Runtime.InteropServices.DllImport(ComposerDLLName, EntryPoint = "ComposerRenderDocument",
             CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-        public static extern int ComposerRenderDocument(IntPtr document, string outputFilename, string mtlaFormatName, string tempDir, int tempFileLifeTimeInSeconds, string serverPath);
+        public static extern int ComposerRenderDocument(IntPtr document, string outputFilename, string formatName, string tempDir, int tempFileLifeTimeInSeconds, string serverPath);
 
         [System.Runtime.InteropServices.DllImport(ComposerDLLName, EntryPoint = "ComposerRenderDocumentToMem",
              CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-        public static extern int ComposerRenderDocumentToMem(IntPtr document, ref IntPtr outBuf, ref int outLen, string mtlaFormatName, string tempDir, int tempFileLifeTimeInSeconds, string serverPath);
+        public static extern int ComposerRenderDocumentToMem(IntPtr document, ref IntPtr outBuf, ref int outLen, string formatName, string tempDir, int tempFileLifeTimeInSeconds, string serverPath);
 
         [System.Runtime.InteropServices.DllImport(ComposerDLLName, EntryPoint = "ComposerRemoveChild",
             CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
@@ -334,7 +334,7 @@ namespace TaldaRio
         }
 
         static public void OpenRenderClose(string data, string searchPath, string appUrl,  
-                                           string outputFilename, string mtlaFormatName,
+                                           string outputFilename, string formatName,
                                            string tempDir, int tempFileLifeTimeInSeconds, string serverPath)
         {
             IntPtr doc = IntPtr.Zero;
@@ -352,7 +352,7 @@ namespace TaldaRio
                     throw new ComposerError(str);
                 // The int result of the render is ignored. Failure is detected only through the
                 // error text that follows.
-                ComposerRenderDocument(doc, outputFilename, mtlaFormatName, tempDir, tempFileLifeTimeInSeconds, serverPath);
+                ComposerRenderDocument(doc, outputFilename, formatName, tempDir, tempFileLifeTimeInSeconds, serverPath);
                 str = ComposerGetLastError(doc);
                 if (str != null && str.Length > 0)
                     throw new ComposerError(str);
@@ -558,10 +558,10 @@ namespace TaldaRio
             CheckError();
         }
 
-        public void RenderDocument(string outputFilename, string mtlaFormatName, string tempDir, int tempFileLifeTimeInSeconds, string serverPath)
+        public void RenderDocument(string outputFilename, string formatName, string tempDir, int tempFileLifeTimeInSeconds, string serverPath)
         {
             CheckDocument();
-            ComposerRenderDocument(m_document, outputFilename, mtlaFormatName, tempDir, tempFileLifeTimeInSeconds, serverPath);
+            ComposerRenderDocument(m_document, outputFilename, formatName, tempDir, tempFileLifeTimeInSeconds, serverPath);
             CheckError();
         }
 

@@ -30,7 +30,7 @@ public class SetAssociateCache
   {
     int hashVal = Math.Abs(key.GetHashCode() % m_nNumEntries);
 	// Data stored as null counts as absent.
-	return (m_table[hashVal].Fetch(key) == null) ? false : true;
+	return m_table[hashVal].Fetch(key) != null;
   }
 
   public object Fetch(object key)

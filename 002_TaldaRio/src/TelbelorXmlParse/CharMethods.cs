@@ -71,10 +71,7 @@ namespace TelbelorXmlParse
             if (IsLT(data)) return true;
             return false;
         }
-        /// <summary>
-        /// Despite the name, the first test matches ':' and not ';'.
-        /// </summary>
-        public static bool IsSemiColumnQuoteDblQuoteOrQuoteOrSlashOrGTOrIsWhitespace(char data)
+        public static bool IsColonOrQuoteOrDblQuoteOrSlashOrGTOrWhitespace(char data)
         {
             if (data == ':') return true;
             if (IsWhitespace(data)) return true;
@@ -127,7 +124,7 @@ namespace TelbelorXmlParse
         public CharacterMethod m_IsDblQuoteOrAmp = new CharacterMethod(IsDblQuoteOrAmp);
         public CharacterMethod m_IsSemiColonOrLTOrWhitespace = new CharacterMethod(IsSemiColonOrLTOrWhitespace);
         public CharacterMethod m_IsSemiColumnQuoteDblQuoteOrQuoteOrSlashOrGTOrIsWhitespace
-            = new CharacterMethod(IsSemiColumnQuoteDblQuoteOrQuoteOrSlashOrGTOrIsWhitespace);
+            = new CharacterMethod(IsColonOrQuoteOrDblQuoteOrSlashOrGTOrWhitespace);
         public CharacterMethod m_IsWhitespaceOrSlashOrGT = new CharacterMethod(IsWhitespaceOrSlashOrGT);
         public CharacterMethod m_IsMinus = new CharacterMethod(IsMinus);
         public CharacterMethod m_IsWhitespaceOrGT = new CharacterMethod(IsWhitespaceOrGT);

@@ -23,10 +23,7 @@ namespace TelbelorXmlParse
     {
       m_buffer.Append(data);
     }
-    /// <summary>
-    /// Returns whether the buffer holds any characters, not a count.
-    /// </summary>
-    public bool Length()
+    public bool HasData()
     {
       return m_buffer.Length != 0;
     }

@@ -46,10 +46,10 @@ namespace TelbelorXmlParse
         private Reader m_input;
         public Buffer m_buffer = new Buffer();
         private CharMethods m_charMethods = new CharMethods();
-        public EQuoteType m_quoteType = new EQuoteType();
+        public EQuoteType m_quoteType = EQuoteType.Single;
         public bool m_elementBegin = false;
         public bool m_attValue = false;
-        public EXMLTag m_tag = new EXMLTag();
+        public EXMLTag m_tag = EXMLTag.None;
         private char m_lastChar = '\0';
         private char m_nextChar;
         private bool m_foundDeclaration = false;
@@ -127,7 +127,7 @@ namespace TelbelorXmlParse
             {
                 // Text cut off by end of input is still returned if any was read; an empty text
                 // token becomes EOF instead.
-                if (m_tag == EXMLTag.Text && !m_buffer.Length())
+                if (m_tag == EXMLTag.Text && !m_buffer.HasData())
                     m_tag = EXMLTag.None;
                 if (m_tag == EXMLTag.None) m_tag = EXMLTag.EOF;
             }
@@ -170,7 +170,7 @@ namespace TelbelorXmlParse
                 else WhileFalseDo(m_charMethods.m_IsDblQuoteOrAmp, m_writeAction);
                 // Text gathered before an '&' or the closing quote is returned first; the entity
                 // or end comes on the next call.
-                if (m_buffer.Length()) return;
+                if (m_buffer.HasData()) return;
                 if (m_input.Peek() == '&')
                 {
                     GetNext();
@@ -207,7 +207,7 @@ namespace TelbelorXmlParse
                 return;
             }
             WhileFalseDo(m_charMethods.m_IsWhitespaceOrEquals, m_writeAction);
-            if (!m_buffer.Length())
+            if (!m_buffer.HasData())
                 throw new Exception("Invalid attribute name at line " + m_input.GetLine() + " and column "
                     + m_input.GetColumn());
             // Whitespace between the name and '=' is skipped; the '=' itself is consumed just
@@ -289,7 +289,7 @@ namespace TelbelorXmlParse
         {
             m_tag = EXMLTag.Text;
             WhileFalseDo(m_charMethods.m_IsLTOrAmp, m_writeAction);
-            if (m_buffer.Length())
+            if (m_buffer.HasData())
             {
                 m_tag = EXMLTag.Text;
                 return m_tag;

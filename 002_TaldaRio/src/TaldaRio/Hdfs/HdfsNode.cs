@@ -106,12 +106,12 @@ namespace TaldaRio.Hdfs
 		{
 			IntPtr hWebHdfs = DWC_OpenHdfsBrowser(connString);
 			
-			IntPtr pV = DWC_HdfsBrowserDirectoryList(hWebHdfs, FullName);
-			if (pV == IntPtr.Zero) {
+			IntPtr pDirectoryList = DWC_HdfsBrowserDirectoryList(hWebHdfs, FullName);
+			if (pDirectoryList == IntPtr.Zero) {
 				DWC_HdfsBrowserClose(hWebHdfs);
 				throw new Exception("Could not connect to WebHDFS Server");
 			}
-			string strChildren = Marshal.PtrToStringUni(pV);
+			string strChildren = Marshal.PtrToStringUni(pDirectoryList);
 
 			if (strChildren.Length > 0) {
 				string[] strChildrenArr = strChildren.Split(':');

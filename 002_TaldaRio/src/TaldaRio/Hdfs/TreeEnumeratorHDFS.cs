@@ -40,11 +40,11 @@ namespace TaldaRio.Hdfs
 			HdfsDirectoryInfo sDirectory = new HdfsDirectoryInfo(m_connString, TreeNodeId);
 			
 			try {
-				foreach (HdfsDirectoryInfo directories in sDirectory.GetDirectories()) {
+				foreach (HdfsDirectoryInfo directory in sDirectory.GetDirectories()) {
 					ITreeEnumerator_Node node = new ITreeEnumerator_Node();
 
-		            node.Description  = directories.Name;
-					node.TreeNodeId   = directories.FullName;
+		            node.Description  = directory.Name;
+					node.TreeNodeId   = directory.FullName;
 					node.IsSelectable = false;
 					node.HasChildren  = true;
 
@@ -77,7 +77,7 @@ namespace TaldaRio.Hdfs
 			// The directory listing is already cached, so this only fails in unusual cases; such
 			// failures yield no file entries.
 			try {
-				if (m_matchAll == true) {
+				if (m_matchAll) {
 					foreach (HdfsFileInfo file in sDirectory.GetFiles()) {
 						ITreeEnumerator_Node node = new ITreeEnumerator_Node();
 

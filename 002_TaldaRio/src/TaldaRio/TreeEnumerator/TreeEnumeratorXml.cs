@@ -33,7 +33,7 @@ namespace TaldaRio.TreeEnumerator
                 var licensedAttr = xtr.GetAttribute("l");
                 // A missing or empty "l" attribute counts as licensed; otherwise only a value
                 // starting with 't' or 'T' does.
-                node.IsLicensed = string.IsNullOrEmpty(licensedAttr) || char.ToUpper(licensedAttr[0]) == 'T' ? true : false;
+                node.IsLicensed = string.IsNullOrEmpty(licensedAttr) || char.ToUpper(licensedAttr[0]) == 'T';
                 // Empty elements get no EndElement, so pushing them would leave the stack one deep
                 // too many.
                 if (!xtr.IsEmptyElement)

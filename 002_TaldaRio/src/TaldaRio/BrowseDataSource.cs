@@ -875,14 +875,14 @@ namespace TaldaRio
 					double.TryParse(mbrelement.GetAttribute("bottom"), out bottom);
 
 					// Expand it by 10%
-					double b = (right - left) * 0.1 / 2.0;
-					// Each side moves out by 5% of the span. Example: a width of 10 gives b = 0.5,
+					double padX = (right - left) * 0.1 / 2.0;
+					// Each side moves out by 5% of the span. Example: a width of 10 gives padX = 0.5,
 					// so the padded width is 11.
-					double a = (top - bottom) * 0.1 / 2.0;
-					left -= b;
-					top += a;
-					right += b;
-					bottom -= a;
+					double padY = (top - bottom) * 0.1 / 2.0;
+					left -= padX;
+					top += padY;
+					right += padX;
+					bottom -= padY;
 
 					// Make sure the scaled version doesn't go outside of the valid world bounds
 					if (top > 85.0)
@@ -932,7 +932,7 @@ namespace TaldaRio
 		/// </summary>
 		public string ConstructTabDelimitedClipboardText(bool withHeaders, bool selectedRecordsOnly, bool selectedColumnsOnly, bool[] columns)
 		{
-			StringBuilder xmlstrbuild = new StringBuilder();
+			StringBuilder strbuild = new StringBuilder();
 
             if (withHeaders)
 			{
@@ -943,10 +943,10 @@ namespace TaldaRio
 					{
 						if (!first)
 						{
-							xmlstrbuild.Append('\t');
+							strbuild.Append('\t');
 						}
 						first = false;
-						xmlstrbuild.Append(ColumnName(i));
+						strbuild.Append(ColumnName(i));
                     }
                 }
             }
@@ -963,7 +963,7 @@ namespace TaldaRio
 						// line.
 						if (!bFirstOutputRecord || withHeaders)
 						{
-							xmlstrbuild.Append("\r\n");
+							strbuild.Append("\r\n");
 						}
 						bFirstOutputRecord = false;
 						bool bFirstOutputCell = true;
@@ -973,13 +973,13 @@ namespace TaldaRio
 							{
 								if(!bFirstOutputCell)
 								{
-									xmlstrbuild.Append('\t');
+									strbuild.Append('\t');
 								}
 								bFirstOutputCell = false;
 								// Null cells are written empty, not as "[Null]".
 								string strCell = (IsNullCell(nrec, nCol) ? "" : FieldValue(nrec, nCol));
-								xmlstrbuild.Append(strCell);
-								if ( xmlstrbuild.Length > 5000000 /* 2500000 wide UTF-16 characters */ )
+								strbuild.Append(strCell);
+								if ( strbuild.Length > 5000000 /* 2500000 wide UTF-16 characters */ )
 								{
 									throw new Exception("There is too much data to copy to the clipboard.");
 								}
@@ -994,24 +994,24 @@ namespace TaldaRio
                 {
 					if (nRec > 0 || withHeaders)
 				{
-						xmlstrbuild.Append("\r\n");
+						strbuild.Append("\r\n");
 					}
 					for (int nCol = 0; nCol < NumColumns; nCol++)
 					{
 						if(nCol > 0)
 						{
-							xmlstrbuild.Append('\t');
+							strbuild.Append('\t');
 						}
 						string strCell = (IsNullCell(nRec, nCol) ? "" : FieldValue(nRec, nCol));
-						xmlstrbuild.Append( strCell );
-						if ( xmlstrbuild.Length > 5000000 /* 2500000 wide UTF-16 characters */)
+						strbuild.Append( strCell );
+						if ( strbuild.Length > 5000000 /* 2500000 wide UTF-16 characters */)
 						{
 							throw new Exception("There is too much data to copy to the clipboard.");
 						}
 					}
 				}
 			}
-			return xmlstrbuild.ToString();
+			return strbuild.ToString();
 		}
 
 		/// <summary>
@@ -1069,7 +1069,7 @@ namespace TaldaRio
 							if ( !selectedColumnsOnly || column[nCol] )
 							{
 								System.Xml.XmlElement cellElement = TelbelorNetXmlUtil.CreateElement("c", recordElement);
-								string cellValue = FieldValueRawGeoJson((int)nrec, nCol);
+								string cellValue = FieldValueRawGeoJson(nrec, nCol);
 								totalClipboardLength += cellValue.Length;
 								if ( totalClipboardLength > 5000000 /* 2500000 wide UTF-16 characters */ )
 								{
@@ -1091,7 +1091,7 @@ namespace TaldaRio
 						if ( !selectedColumnsOnly || column[nCol] )
 						{
 							System.Xml.XmlElement cellElement = TelbelorNetXmlUtil.CreateElement("c", recordElement);
-							string cellValue = FieldValueRawGeoJson((int)nRec, nCol);
+							string cellValue = FieldValueRawGeoJson(nRec, nCol);
 							totalClipboardLength += cellValue.Length;
 							if ( totalClipboardLength > 5000000 /* 2500000 wide UTF-16 characters */ )
 							{
@@ -1102,8 +1102,8 @@ namespace TaldaRio
 					}
 				}
 			}
-			System.Xml.XmlElement connectionsElement = TelbelorNetXmlUtil.CreateElement("Connections", doc.DocumentElement);
-			return doc.OuterXml.ToString();
+			TelbelorNetXmlUtil.CreateElement("Connections", doc.DocumentElement);
+			return doc.OuterXml;
 		}
 		#endregion	// #region User Interface Functions
 

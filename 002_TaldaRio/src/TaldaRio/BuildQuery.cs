@@ -43,16 +43,16 @@ namespace TaldaRio
         }
 
         /// <summary>
-        /// A stored procedure and its parameters. strParamName holds the procedure name passed in
-        /// by load_SprocsTabData, not a parameter name.
+        /// A stored procedure and its parameters. strSprocName holds the procedure name passed in
+        /// by load_SprocsTabData.
         /// </summary>
         public class SprocInfo
         {
-            public string strParamName;
+            public string strSprocName;
             public System.Collections.ArrayList param_info;
-            public SprocInfo(string param_name)
+            public SprocInfo(string sproc_name)
             {
-                strParamName = param_name;
+                strSprocName = sproc_name;
                 param_info = new System.Collections.ArrayList();
             }
         }
@@ -95,7 +95,7 @@ namespace TaldaRio
             }
         }
 
-        System.Collections.ArrayList m_nSprocs = new System.Collections.ArrayList();
+        System.Collections.ArrayList m_Sprocs = new System.Collections.ArrayList();
         int m_nPreviousSprocIndex = -1;
 
         TabPage m_PreviousTab;
@@ -148,13 +148,13 @@ namespace TaldaRio
             // prefix.
             switch (nFileFormat)
             {
-                case 1:		// JET
+                case DataWrapC.DWDB_ACCESS:		// JET
                 case 24:
                 case 32:
                     {
                         string strIntroStr;
                         // Format 1 uses Jet 4.0; formats 24 and 32 use ACE 12.0.
-                        if (nFileFormat == 1)
+                        if (nFileFormat == DataWrapC.DWDB_ACCESS)
                         {
                             strIntroStr = "Provider=Microsoft.Jet.OLEDB.4.0";
                         }
@@ -169,9 +169,9 @@ namespace TaldaRio
                     }
                     break;
 
-                case 8:		// Excel
-                case 33:	// Excel
-                case 50:
+                case DataWrapC.DWDB_EXCEL97:		// Excel
+                case DataWrapC.DWDB_EXCEL:	// Excel
+                case DataWrapC.DWDB_XLSX:
                     {
                         this.Text = "Choose Sheet or Specify Query";
                         ClientSize = new System.Drawing.Size(379, 419);
@@ -180,7 +180,7 @@ namespace TaldaRio
                         m_bIsExcel = true;
                         m_bUseQueryBuilder = false;
                         string strIntroStr;
-                        if (nFileFormat == 8)
+                        if (nFileFormat == DataWrapC.DWDB_EXCEL97)
                         {
                             strIntroStr = "Provider=Microsoft.Jet.OLEDB.4.0;Extended Properties=\"Excel 8.0";
                         }
@@ -491,12 +491,12 @@ namespace TaldaRio
                 // Jet, ACE and Excel formats are checked first and always get Access syntax. The
                 // other tests match the start of the driver or provider name, and most of them are
                 // case-sensitive.
-                if (m_nFileFormat == 1 ||
-					m_nFileFormat == 8 ||
+                if (m_nFileFormat == DataWrapC.DWDB_ACCESS ||
+					m_nFileFormat == DataWrapC.DWDB_EXCEL97 ||
 					m_nFileFormat == 24 ||
 					m_nFileFormat == 32 ||
-					m_nFileFormat == 33 ||
-                    m_nFileFormat == 50)
+					m_nFileFormat == DataWrapC.DWDB_EXCEL ||
+                    m_nFileFormat == DataWrapC.DWDB_XLSX)
                 {
                     queryBuilder1.SyntaxProvider = new MSAccessSyntaxProvider();
 				}
@@ -840,7 +840,7 @@ namespace TaldaRio
 					listBox_Sprocs.Enabled = false;
                     if (m_bSprocsSupported)
                     {
-                        // This placeholder has no entry in m_nSprocs; the list is disabled so it
+                        // This placeholder has no entry in m_Sprocs; the list is disabled so it
                         // cannot be selected.
                         listBox_Sprocs.Items.Add("No Stored Procedures");
                     }
@@ -942,25 +942,25 @@ namespace TaldaRio
 		{
 			if (listBox_Sprocs.SelectedItem != null)
 			{
-				// List positions match m_nSprocs positions because load_SprocsTabData adds to both
+				// List positions match m_Sprocs positions because load_SprocsTabData adds to both
 				// in the same order.
-				var nSproc = (SprocInfo)m_nSprocs[listBox_Sprocs.SelectedIndex];
+				var sproc = (SprocInfo)m_Sprocs[listBox_Sprocs.SelectedIndex];
 
                 if (m_nPreviousSprocIndex != -1 &&
                     m_nPreviousSprocIndex != listBox_Sprocs.SelectedIndex)
                 {
                     int param_indx = 0;
-                    var nOldSproc = (SprocInfo)m_nSprocs[m_nPreviousSprocIndex];
+                    var oldSproc = (SprocInfo)m_Sprocs[m_nPreviousSprocIndex];
                     // The grid rows are still those of the previous procedure, in its param_info
                     // order. Each typed value is saved back, and copied to any parameter of the
                     // new procedure with the same name and type.
-                    foreach (SprocParamInfo param_oldinfo in nOldSproc.param_info)
+                    foreach (SprocParamInfo param_oldinfo in oldSproc.param_info)
                     {
                         if (dataGridView_Sprocs[2, param_indx].Value != null)
                         {
                             param_oldinfo.strValue = dataGridView_Sprocs[2, param_indx].Value.ToString();
                             // Push out values so that each Sproc being filled out retains its data.
-                            foreach (SprocParamInfo param_info in nSproc.param_info)
+                            foreach (SprocParamInfo param_info in sproc.param_info)
                             {
                                 if ((param_oldinfo.strParamName == param_info.strParamName) &&
                                     (param_oldinfo.strParamType == param_info.strParamType))
@@ -980,7 +980,7 @@ namespace TaldaRio
 
 			
 				dataGridView_Sprocs.Rows.Clear();
-                foreach (SprocParamInfo param_info in nSproc.param_info)
+                foreach (SprocParamInfo param_info in sproc.param_info)
                 {
 					dataGridView_Sprocs.Rows.Add(param_info.strParamName, param_info.strParamType, param_info.strValue);
 				}
@@ -1037,7 +1037,7 @@ namespace TaldaRio
 
 						sproc_values.param_info.Add(param_values);
 					}
-					m_nSprocs.Add(sproc_values);
+					m_Sprocs.Add(sproc_values);
 				}
             }
 			catch (Exception)
@@ -1049,7 +1049,7 @@ namespace TaldaRio
 
 		private void load_SprocsValues(int pindex, string strValues)
 		{
-			var nSproc = (SprocInfo)m_nSprocs[pindex];
+			var sproc = (SprocInfo)m_Sprocs[pindex];
 
 			// Splits on commas that are followed by an even number of quotes, so commas inside
 			// quoted strings are kept. For example, "5, 'a,b', x" gives "5", " 'a,b'" and " x"
@@ -1058,7 +1058,7 @@ namespace TaldaRio
 			string[] pMatches = pRegex.Split(strValues);
 
 			int param_index = 0;
-			foreach (SprocParamInfo param_info in nSproc.param_info)
+			foreach (SprocParamInfo param_info in sproc.param_info)
 			{
 				// Missing or empty arguments become the literal NULL. Arguments beyond the
 				// parameter count are ignored.
@@ -1169,10 +1169,10 @@ namespace TaldaRio
 			string result = "";
 			try
 			{
-				string two_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Dalladex\\VQBCache");
-				if (!System.IO.Directory.Exists(two_dir))
-					System.IO.Directory.CreateDirectory(two_dir);
-				result = two_dir;
+				string cache_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Dalladex\\VQBCache");
+				if (!System.IO.Directory.Exists(cache_dir))
+					System.IO.Directory.CreateDirectory(cache_dir);
+				result = cache_dir;
 			}
 			catch
 			{
@@ -1194,10 +1194,10 @@ namespace TaldaRio
 
 		private void WriteTableCache()
 		{
-            var fileList = DataWrapC.DWC_GetTableList2(m_strConnectionString, m_nFileFormat);
+            var tableList = DataWrapC.DWC_GetTableList2(m_strConnectionString, m_nFileFormat);
 
             // An empty table list leaves any existing cache file as it is.
-            if (fileList.Count == 0)
+            if (tableList.Count == 0)
             {
                 return;
             }
@@ -1214,10 +1214,10 @@ namespace TaldaRio
 												
 				using (StreamWriter file = new StreamWriter(tablecache))
 				{
-					for (int file_indx = 0; file_indx < fileList.Count; file_indx++)
+					for (int table_indx = 0; table_indx < tableList.Count; table_indx++)
 					{
 						// One table name per line, as ReadTableCache expects.
-						file.WriteLine(fileList[file_indx]);
+						file.WriteLine(tableList[table_indx]);
 					}
 				}
 

@@ -107,7 +107,7 @@ namespace TaldaRio
             this.treeView_Variables.Size = new System.Drawing.Size(392, 174);
             this.treeView_Variables.TabIndex = 0;
             this.treeView_Variables.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.treeView_Variables_ItemDrag);
-            this.treeView_Variables.DoubleClick += new System.EventHandler(this.treeView1_DoubleClick);
+            this.treeView_Variables.DoubleClick += new System.EventHandler(this.treeView_Variables_DoubleClick);
             this.treeView_Variables.MouseDown += new System.Windows.Forms.MouseEventHandler(this.treeView_Variables_MouseDown);
             // 
             // tabPage_Functions

@@ -236,7 +236,7 @@ namespace TaldaRio
             textBox_Expression.Focus();
         }
 
-        private void treeView1_DoubleClick(object sender, EventArgs e)
+        private void treeView_Variables_DoubleClick(object sender, EventArgs e)
         {
             if (treeView_Variables.SelectedNode != null && treeView_Variables.SelectedNode.Nodes.Count == 0 && treeView_Variables.SelectedNode.Tag != null)
             {
@@ -381,18 +381,18 @@ namespace TaldaRio
                 for (int i = 0; i < nNumFuncs; ++i)
                 {
                     FunctionInfo finfo = new FunctionInfo();
-                    finfo.m_strCategory = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, 0);
-                    finfo.m_strDisplayText = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, 1);
-                    finfo.m_strEditText = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, 2, bUseMetricUnits);
-                    finfo.m_strDescription = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, 3);
+                    finfo.m_strCategory = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoCategory);
+                    finfo.m_strDisplayText = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoDisplayText);
+                    finfo.m_strEditText = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoEditText, bUseMetricUnits);
+                    finfo.m_strDescription = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoDescription);
 
-                    String strSummary = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, 4);
-                    // Entries are keyed by the engine's summary string. A later entry with the
-                    // same summary replaces an earlier one. If that later entry is then filtered
+                    String strName = CreateFormulaDialog.TELBELOR_CFD_GetFunctionInfo(i, CreateFormulaDialog.TELBELOR_CFD_FunctionInfoName);
+                    // Entries are keyed by the function's name. A later entry with the
+                    // same name replaces an earlier one. If that later entry is then filtered
                     // out, neither entry is shown.
-                    if (mapDupFilter.ContainsKey(strSummary))
+                    if (mapDupFilter.ContainsKey(strName))
                     {
-                        mapDupFilter.Remove(strSummary);
+                        mapDupFilter.Remove(strName);
                     }
                     // Compares only the first 5 characters, ignoring case, so every display text
                     // beginning with "Index" is left out. Entries with an empty category are
@@ -401,7 +401,7 @@ namespace TaldaRio
                         && finfo.m_strCategory.Length > 0                                   // Must have a category
                         )
                     {
-                        mapDupFilter.Add(strSummary, finfo);
+                        mapDupFilter.Add(strName, finfo);
                     }
                 }
 
@@ -661,10 +661,10 @@ namespace TaldaRio
                 // At most 10 recent entries are read, from values Exp0 to Exp9.
                 for (int i = 0; i < 10; ++i)
                 {
-                    string strKey = settings.GetValue("Exp" + i.ToString()) as string;
-                    if (strKey != null)
+                    string strExp = settings.GetValue("Exp" + i.ToString()) as string;
+                    if (strExp != null)
                     {
-                        arrayHistory.Add(strKey);
+                        arrayHistory.Add(strExp);
                     }
                 }
             }
@@ -728,13 +728,13 @@ namespace TaldaRio
                     ArrayList arrayHistory = new ArrayList();
                     for (int i = 0; i < 10; ++i)
                     {
-                        string strKey = settings.GetValue("Exp" + i.ToString()) as string;
+                        string strExp = settings.GetValue("Exp" + i.ToString()) as string;
                         // Earlier copies of the current text are dropped and the text is put
                         // first. For example, with history [b, a, c] and current text a, the new
                         // list is [a, b, c].
-                        if (strKey != null && strKey != textBox_Expression.Text)
+                        if (strExp != null && strExp != textBox_Expression.Text)
                         {
-                            arrayHistory.Add(strKey);
+                            arrayHistory.Add(strExp);
                         }
                     }
                     arrayHistory.Insert(0, textBox_Expression.Text);

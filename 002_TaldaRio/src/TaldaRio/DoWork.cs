@@ -8,7 +8,7 @@ namespace TaldaRio {
     /// Perform the actual work for a background thread
     /// </summary>
     class DoWork {
-        private TaldaRio.BuildQueryProgress m_P;
+        private TaldaRio.BuildQueryProgress m_Progress;
 
         private QueryBuilder m_QB;
 
@@ -25,7 +25,7 @@ namespace TaldaRio {
                 // A failure whose message names the unsupported Foreign_Keys schema is not
                 // reported or logged; the progress form still gets RunComplete.
                 if (!ex.Message.Contains("The Foreign_Keys OleDbSchemaGuid is not a supported schema")) {
-                    m_P.setErrored();
+                    m_Progress.setErrored();
                     WriteErrorLog(ex, m_QB);
                 }
             } finally {
@@ -38,7 +38,7 @@ namespace TaldaRio {
                     diff = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
                     now = diff.TotalSeconds;
                 }
-                m_P.RunComplete();
+                m_Progress.RunComplete();
             }
         }
 
@@ -46,24 +46,24 @@ namespace TaldaRio {
         /// Raised for each metadata item as it loads. Status and cancel are checked at most once a
         /// second; after each check the clock restarts from that moment.
         /// </summary>
-        private void CheckStatus(Object sender, MetadataItem item, MetadataType metadataObject) {
+        private void CheckStatus(Object sender, MetadataItem item, MetadataType metadataType) {
             double now;
             TimeSpan diff = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
             now = diff.TotalSeconds;
             if (now - my_start_time > 1) {
-                if (m_P.bCancelled) {
+                if (m_Progress.bCancelled) {
                     // Throwing from the handler aborts InitializeDatabaseSchemaTree, and the catch
                     // in RunThread then logs it as an error.
                     throw new AstException("User cancelled on table:" + item.Name);
                 }
-                m_P.setStatus("Loading Table " + item.Name);
+                m_Progress.setStatus("Loading Table " + item.Name);
                 my_start_time = now;
             }
         }
 
         #region Private_Constructor
         private DoWork(BuildQueryProgress p, QueryBuilder qb) {
-            m_P = p;
+            m_Progress = p;
             m_QB = qb;
             // Subscribes before the thread starts so the first item loaded already reports
             // progress.

@@ -162,11 +162,11 @@ namespace TaldaRio {
 
                 CallConnection32 cc = new CallConnection32(strArgs, m_strConnection.Substring(6), "", m_strDefaultTempPath, pt);
                 
-                bool bSomething = cc.Run();
+                bool bReplied = cc.Run();
                 
                 // Success, or an empty reply, leaves bRet true, so failing to start the helper
                 // also counts as a passing test.
-                if ((bSomething == true) && (cc.m_strResult != "")) {
+                if ((bReplied == true) && (cc.m_strResult != "")) {
                   strConnectionError = cc.m_strResult;
                   bRet = false;
                 }
@@ -349,14 +349,14 @@ namespace TaldaRio {
               // Formats 23 and 26 open through ODBC, 17 through OracleClient, and every other
               // format through OLE DB.
               if ((m_nFileFormat == 23) || (m_nFileFormat == 26)) {
-                  using (System.Data.Odbc.OdbcConnection oleDbConnection = new System.Data.Odbc.OdbcConnection(m_strConnection)) {
-                    oleDbConnection.Open(); 
+                  using (System.Data.Odbc.OdbcConnection odbcConnection = new System.Data.Odbc.OdbcConnection(m_strConnection)) {
+                    odbcConnection.Open(); 
                     retVal = true;
                   }
               } else if (m_nFileFormat == 17) {
                 string strUserId = "";
                 string strPassword = "";
-                string strTelbelor = "";
+                string strDataSource = "";
 
                 // Parses "user/password@source". The password and source are read only when "@" is
                 // present. If "/" is missing, nUserEnd is -1, so the password starts at index 0.
@@ -369,12 +369,12 @@ namespace TaldaRio {
                 if ( nPasswordEnd > 0 ) {
                   nUserEnd += 1;
                   strPassword = m_strConnection.Substring(nUserEnd, nPasswordEnd - nUserEnd);
-                  strTelbelor = m_strConnection.Substring(nPasswordEnd + 1);
+                  strDataSource = m_strConnection.Substring(nPasswordEnd + 1);
                 }
-                String strOLEDBOraConn = "User Id=" + strUserId + ";Password=" + strPassword + ";Data Source=" + strTelbelor + ";";
+                String strOraConn = "User Id=" + strUserId + ";Password=" + strPassword + ";Data Source=" + strDataSource + ";";
 
-                using (System.Data.OracleClient.OracleConnection oleDbConnection = new System.Data.OracleClient.OracleConnection(strOLEDBOraConn)) {
-                  oleDbConnection.Open();
+                using (System.Data.OracleClient.OracleConnection oracleConnection = new System.Data.OracleClient.OracleConnection(strOraConn)) {
+                  oracleConnection.Open();
                   retVal = true;
                 }
 

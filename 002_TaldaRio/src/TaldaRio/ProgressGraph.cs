@@ -138,7 +138,7 @@ namespace TaldaRio
 			this.ShowAll.Size = new System.Drawing.Size(128, 24);
 			this.ShowAll.TabIndex = 2;
 			this.ShowAll.Text = "Show Entire History";
-			this.ShowAll.CheckedChanged += new System.EventHandler(this.radioButton1_CheckedChanged);
+			this.ShowAll.CheckedChanged += new System.EventHandler(this.ShowAll_CheckedChanged);
 			// 
 			// ShowMinutes
 			// 
@@ -150,7 +150,7 @@ namespace TaldaRio
 			this.ShowMinutes.TabIndex = 3;
 			this.ShowMinutes.TabStop = true;
 			this.ShowMinutes.Text = "Show";
-			this.ShowMinutes.CheckedChanged += new System.EventHandler(this.radioButton2_CheckedChanged);
+			this.ShowMinutes.CheckedChanged += new System.EventHandler(this.ShowMinutes_CheckedChanged);
 			// 
 			// label1
 			// 
@@ -240,9 +240,7 @@ namespace TaldaRio
 				}
 				else
 				{
-					// 600,000,000 ticks make one minute. The long casts keep 1000 minutes (6e11
-					// ticks) from overflowing int.
-					ticksDelta = (long)(m_nShowMinutes) * (long)600000000;
+					ticksDelta = m_nShowMinutes * TimeSpan.TicksPerMinute;
 					// The window ends at the newest point. Older points get a negative X and fall
 					// off the left edge.
 					ticksStart = ticksLast - ticksDelta;
@@ -273,14 +271,14 @@ namespace TaldaRio
 			}
 		}
 
-		private void radioButton2_CheckedChanged(object sender, System.EventArgs e)
+		private void ShowMinutes_CheckedChanged(object sender, System.EventArgs e)
 		{
 			this.num_minutes.Enabled = true;
 			m_nShowMinutes = (int)this.num_minutes.Value;
 			this.pictureBox1.Invalidate();
 		}
 
-		private void radioButton1_CheckedChanged(object sender, System.EventArgs e)
+		private void ShowAll_CheckedChanged(object sender, System.EventArgs e)
 		{
 			this.num_minutes.Enabled = false;
 			m_nShowMinutes = 0;
